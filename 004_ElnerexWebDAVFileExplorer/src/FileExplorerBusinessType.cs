@@ -1,0 +1,104 @@
+using Elnerex.MindManager.Interop;
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+
+namespace Elnerex.WebDAVFileExplorer
+{
+    internal partial class FileExplorerBusinessType : IDisposable
+    {
+        internal FileExplorerBusinessType(Elnerex.MindManager.Interop.Application app)
+        {
+            m_app = app;
+            m_installationfolder = Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+        }
+
+        #region private members
+
+        private Elnerex.MindManager.Interop.Application m_app;
+        private Elnerex.MindManager.Interop.BusinessType m_WebDAVFolderBusinessType;
+        private Elnerex.MindManager.Interop.BusinessType m_WebDAVFileBusinessType;
+        private string m_installationfolder;
+
+
+        private void CustomPropertiesDefinition_CanShowBasicOrAllProperties(out System.Boolean pCanShowBasicOrAllProperties)
+        {
+            //Set the return argument to false, to hide the show basic/show all properties commands
+            pCanShowBasicOrAllProperties = false;
+        }
+
+        void AddFolderBTCustomProperties()
+        {
+            m_WebDAVFolderBusinessType.DataContainerType = (MmDataContainerType)4;
+            
+            CustomPropertiesDefinition cpd= m_WebDAVFolderBusinessType.DataContainerDefinition.CustomPropertiesDefinition;
+
+            CustomPropertyDefinition lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("foldername", Commons.GetResourceString("cpFileFolderName"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly=true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datecreated", Commons.GetResourceString("cpDateCreated"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datemodified", Commons.GetResourceString("cpDateModified"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("url", Commons.GetResourceString("cpURL"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+        }
+
+        void ModifyFolderBTypeProperties()
+        {
+            m_WebDAVFolderBusinessType.IconPath = m_installationfolder + @"\sys\folder_local.png";
+            m_WebDAVFolderBusinessType.DisableUiMask = 1 | 2 | 256;
+            m_WebDAVFolderBusinessType.Variations.AddVariation(Commons.FEBTFoldervariation_URI, m_installationfolder + @"\sys\folder_remote.png");
+           
+        }
+
+        void CustomPropertiesDefinition_CanDefineProperties(out System.Boolean pCanDefineProperties)
+        {
+            
+            pCanDefineProperties = false;
+        }
+
+        void AddFileBTCustomProperties()
+        {
+            m_WebDAVFileBusinessType.DataContainerType = (MmDataContainerType)4;
+            
+            
+            CustomPropertiesDefinition cpd = m_WebDAVFileBusinessType.DataContainerDefinition.CustomPropertiesDefinition;
+
+            CustomPropertyDefinition lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("filename", Commons.GetResourceString("cpFileFolderName"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datecreated", Commons.GetResourceString("cpDateCreated"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datemodified", Commons.GetResourceString("cpDateModified"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("url", Commons.GetResourceString("cpURL"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+
+            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("size", Commons.GetResourceString("cpSize"));
+            lcnd.Basic = true;
+            lcnd.ReadOnly = true;
+        }
+
+        void ModifyFileBTypeProperties()
+        {
+            m_WebDAVFileBusinessType.IconPath = m_installationfolder + @"\sys\file_local.png";
+            m_WebDAVFileBusinessType.DisableUiMask = 1 | 2 | 256;
+            m_WebDAVFileBusinessType.Variations.AddVariation(Commons.FEBTFilervariation_URI, m_installationfolder + @"\sys\file_remote.png");
+        }
+        #endregion
+    }
+}
