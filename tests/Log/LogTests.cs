@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using MindManagerViewer.Log;
+using NUnit.Framework;
+
+namespace Program.Tests.Log
+{
+    [TestFixture]
+    public class LogTests
+    {
+        [Test]
+        public void LoggerWritesThroughLog4netToTheAppDataLogFile()
+        {
+            Log4netLogger.configurationFileInfo = new FileInfo(Path.Combine(TestContext.CurrentContext.TestDirectory, "log4net.config"));
+            Logger.Info("job V1 info");
+            Logger.Error("job V1 error", new InvalidOperationException("broken"));
+
+            string log = ReadShared(Path.Combine(Application.LocalUserAppDataPath, "logfile.txt"));
+            StringAssert.Contains("INFO  - job V1 info", log);
+            StringAssert.Contains("ERROR - job V1 error", log);
+            StringAssert.Contains("System.InvalidOperationException: broken", log);
+        }
+
+        [Test]
+        public void AnExistingLogFileBecomesLogfileBak()
+        {
+            string folder = Application.LocalUserAppDataPath;
+            File.WriteAllText(Path.Combine(folder, "earlier.txt"), "earlier run");
+
+            new AppDataFileAppender().File = "earlier.txt";
+
+            Assert.AreEqual("earlier run", File.ReadAllText(Path.Combine(folder, "logfile.bak")));
+            Assert.IsFalse(File.Exists(Path.Combine(folder, "earlier.txt")));
+        }
+
+        [Test]
+        public void DefaultLoggerWritesLevelAndExceptionToTrace()
+        {
+            var text = new StringWriter();
+            var listener = new TextWriterTraceListener(text);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                new DefaultLogger().Warning("disk low", new Exception("full"));
+                new DefaultLogger().Debug("plain");
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            StringAssert.Contains(" WARN - disk low. Exception: full" + Environment.NewLine, text.ToString());
+            StringAssert.EndsWith(" DEBUG - plain" + Environment.NewLine, text.ToString());
+        }
+
+        private static string ReadShared(string path)
+        {
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                return new StreamReader(stream).ReadToEnd();
+            }
+        }
+    }
+}
