@@ -1,0 +1,8 @@
+// Stand-in for MindManager's ITopic interface.
+namespace Elnerex.MindManager.Interop
+{
+    public partial interface ITopic
+    {
+        void Focus();
+    }
+}
