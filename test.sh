@@ -4,5 +4,10 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Program.slnx
 scratch=$(mktemp -d)
+mono stubs/TransformationService/bin/Debug/TransformationService.exe 18732 002_Elnerex/clientRestrictions.config Alg1 &
+service=$!
+trap 'kill $service' EXIT
+export TRANSFORMATION_SERVICE_URL=http://127.0.0.1:18732/ MAPI_OUTBOX="$scratch/outbox"
+mkdir -p "$MAPI_OUTBOX"
 export DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 HOME="$scratch" MONO_REGISTRY_PATH="$scratch/registry" xvfb-run -a dotnet test tests/Program.Tests.csproj --no-build

@@ -26,7 +26,7 @@ namespace Program.Tests
                     Thread.Sleep(50);
                     foreach (Form form in Snapshot())
                     {
-                        if (!form.Visible || !form.IsHandleCreated || handled.Contains(form))
+                        if (!form.Visible || !form.IsHandleCreated || handled.Contains(form) || !HasButton(form))
                         {
                             continue;
                         }
@@ -117,6 +117,19 @@ namespace Program.Tests
             {
                 form.Close();
             }
+        }
+
+        // A form without buttons (a progress dialog) waits for no one: it is left alone.
+        private static bool HasButton(Form form)
+        {
+            foreach (Control control in All(form))
+            {
+                if (control is Button)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static IEnumerable<Control> All(Control parent)

@@ -462,7 +462,7 @@ namespace Elnerex.MmPlayerExport
             {
                 initialFileName = _application.ActiveDocument.Properties.CurrentHyperlinkBase;
             }
-            initialFileName = initialFileName + @"\";
+            initialFileName = initialFileName + Path.DirectorySeparatorChar;
             initialFileName = initialFileName + _application.ActiveDocument.Name;
 
             initialFileName = Path.ChangeExtension(initialFileName, Constants.FileExtensionPdf);
@@ -508,7 +508,7 @@ namespace Elnerex.MmPlayerExport
         /// <returns>string</returns>
         private static string GetTempFilePathfromFileName(string fileName)
         {
-            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\" + fileName;
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + Path.DirectorySeparatorChar + fileName;
         }
         #endregion
     }
