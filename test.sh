@@ -4,5 +4,11 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Program.slnx
 scratch=$(mktemp -d)
+# The usage-log server stand-in, for the sender's tests.
+export USAGELOG_SERVER_URL=http://127.0.0.1:18731/ USAGELOG_SERVER_FOLDER="$scratch/usagelog-server"
+mono stubs/UsageLogServer/bin/Debug/UsageLogServer.exe "$USAGELOG_SERVER_URL" "$USAGELOG_SERVER_FOLDER" >"$scratch/usagelog-server.log" 2>&1 &
+server=$!
+trap 'kill $server' EXIT
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/18731) 2>/dev/null && break; sleep 0.2; done
 export DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 HOME="$scratch" MONO_REGISTRY_PATH="$scratch/registry" xvfb-run -a dotnet test tests/Program.Tests.csproj --no-build

@@ -5,7 +5,7 @@ using System.Xml;
 using System.Net;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 
 namespace Elnerex.UsageLog.Sender
 {
