@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 
 using Elnerex.MindManager.Interop;
+using Elnerex.UsageLog.Common.Utilities;
 using System.Runtime.CompilerServices;
 
 namespace Elnerex.WebDAVFileExplorer
@@ -34,7 +35,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception e)
             {
-                Utility.HandleError(e);
+                Utils.HandleError(e);
             }
         }
 
@@ -51,7 +52,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception e)
             {
-                Utility.HandleError(e);
+                Utils.HandleError(e);
             }
         }
 

@@ -6,6 +6,7 @@ using System.Net;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Elnerex.MindManager.Interop;
+using Elnerex.UsageLog.Common.Utilities;
 using Elnerex.WebDAVFileExplorer.ShellLibrary;
 using System.Reflection;
 using System.Resources;
@@ -62,7 +63,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception ex)
             {
-                Utility.HandleError(ex);
+                Utils.HandleError(ex);
             }
             finally
             {
@@ -134,7 +135,7 @@ namespace Elnerex.WebDAVFileExplorer
         private void transaction_Execute(Document pDocument)
         {
             StartBackGroundRefresh(0);
-            Utility.Release(pDocument);
+            ComUtilities.Release(pDocument);
         }
 
         private void StartBackGroundRefresh()
@@ -145,7 +146,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception ex)
             {
-                Utility.Release(ex);
+                ComUtilities.Release(ex);
             }
         }
 
@@ -166,10 +167,10 @@ namespace Elnerex.WebDAVFileExplorer
                             m_WebDAVFolderBusinessType_Refresh(document, pTopic);
                         }
                     }
-                    Utility.Release(pTopic);
+                    ComUtilities.Release(pTopic);
                 }
-                Utility.Release(document);
-                Utility.Release(range);
+                ComUtilities.Release(document);
+                ComUtilities.Release(range);
             }
             catch (Exception)
             {
@@ -238,7 +239,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception ex)
             {
-                Utility.HandleError(ex);
+                Utils.HandleError(ex);
             }
             finally
             {
@@ -374,7 +375,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception ex)
             {
-                Utility.HandleError(ex);
+                Utils.HandleError(ex);
             }
             finally
             {
@@ -469,7 +470,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             catch (Exception ex)
             {
-                Utility.HandleError(ex);
+                Utils.HandleError(ex);
             }
             finally
             {
@@ -580,7 +581,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             else
             {
-                MessageBox.Show(Commons.GetResourceString("errorMissingHyperlink2"), Commons.GetResourceString("fileExploerCaption"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Commons.GetResourceString("errorMissingHyperlink2"), Commons.GetResourceString("fileExplorerCaption"), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 
@@ -618,7 +619,7 @@ namespace Elnerex.WebDAVFileExplorer
                     selectedTopic.DataContainer.Visible = false;
                     selectedTopic.SetLevelOfDetail(1);
                 }
-                Utility.Release(selectedTopic);
+                ComUtilities.Release(selectedTopic);
                 selectedTopic = null;
             }
             catch (WebException ex)
@@ -644,13 +645,13 @@ namespace Elnerex.WebDAVFileExplorer
                     ((ITopic) selectedTopic).Focus();
                 }
                 selectedTopic.SetLevelOfDetail(1);
-                Utility.Release(selectedTopic);
+                ComUtilities.Release(selectedTopic);
                 selectedTopic = null;
 
             }
             catch (Exception ex)
             {
-                Utility.HandleError(ex);
+                Utils.HandleError(ex);
             }
         }
 

@@ -260,7 +260,7 @@ namespace Elnerex.WebDAVFileExplorer
            }
            finally
            {
-             Utility.Release(customproperties);
+             ComUtilities.Release(customproperties);
              customproperties = null;
            }
         }    
@@ -291,7 +291,7 @@ namespace Elnerex.WebDAVFileExplorer
         {
             if (disposing)
             {
-                Utility.Release(m_selectedTopic);
+                ComUtilities.Release(m_selectedTopic);
                 m_selectedTopic = null;
             }
         }
@@ -459,7 +459,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             finally
              {
-                Utility.Release(subtopics);
+                ComUtilities.Release(subtopics);
                 subtopics = null;
              }
         }
