@@ -53,9 +53,9 @@ namespace Elnerex.WebDAVFileExplorer
 
         void ModifyFolderBTypeProperties()
         {
-            m_WebDAVFolderBusinessType.IconPath = m_installationfolder + @"\sys\folder_local.png";
+            m_WebDAVFolderBusinessType.IconPath = Path.Combine(m_installationfolder, "sys", "folder_local.png");
             m_WebDAVFolderBusinessType.DisableUiMask = 1 | 2 | 256;
-            m_WebDAVFolderBusinessType.Variations.AddVariation(Commons.FEBTFoldervariation_URI, m_installationfolder + @"\sys\folder_remote.png");
+            m_WebDAVFolderBusinessType.Variations.AddVariation(Commons.FEBTFoldervariation_URI, Path.Combine(m_installationfolder, "sys", "folder_remote.png"));
            
         }
 
@@ -95,9 +95,9 @@ namespace Elnerex.WebDAVFileExplorer
 
         void ModifyFileBTypeProperties()
         {
-            m_WebDAVFileBusinessType.IconPath = m_installationfolder + @"\sys\file_local.png";
+            m_WebDAVFileBusinessType.IconPath = Path.Combine(m_installationfolder, "sys", "file_local.png");
             m_WebDAVFileBusinessType.DisableUiMask = 1 | 2 | 256;
-            m_WebDAVFileBusinessType.Variations.AddVariation(Commons.FEBTFilervariation_URI, m_installationfolder + @"\sys\file_remote.png");
+            m_WebDAVFileBusinessType.Variations.AddVariation(Commons.FEBTFilervariation_URI, Path.Combine(m_installationfolder, "sys", "file_remote.png"));
         }
         #endregion
     }

@@ -309,7 +309,7 @@ namespace Elnerex.WebDAVFileExplorer
             pIDesktopFolder.GetDisplayNameOf(args.pidl, (uint)ShellApi.GetDisplayNameOfFlags.SHGDN_FORPARSING, out strret);
             ShellApi.StrRetToBSTR(ref strret, IntPtr.Zero, out strVal);
 
-            if (!(Directory.Exists(strVal.ToUpper())) && strVal.IndexOf("http") == -1)
+            if (!(Directory.Exists(strVal)) && strVal.IndexOf("http") == -1)
             {
                 sender.EnableOk(args.hwnd, false);
             }

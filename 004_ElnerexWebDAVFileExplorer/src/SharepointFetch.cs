@@ -403,7 +403,7 @@ namespace Elnerex.WebDAVFileExplorer
                     string resourceType = list[i].Properties[DavProperty.ResourceType].Value;
                     if (list[i].Address == RemoveTrailingCharacters(pHyperlink))
                     {
-                        UpdateFolderProperties(pHyperlink, name, list[i].Properties[DavProperty.CreationDate].Value, list[i].Properties[DavProperty.GetLastModified].Value, pSelectedTopic, 1);
+                        UpdateFolderProperties(pHyperlink, name, list[i].Properties[DavProperty.CreationDate] == null ? string.Empty : list[i].Properties[DavProperty.CreationDate].Value, list[i].Properties[DavProperty.GetLastModified].Value, pSelectedTopic, 1);
                         continue;
                     }
             

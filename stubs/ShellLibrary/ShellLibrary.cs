@@ -107,11 +107,8 @@ namespace Elnerex.WebDAVFileExplorer.ShellLibrary
             form.CancelButton = cancel;
             tree.Nodes.Add(Node(root));
             tree.BeforeExpand += (s, e) => Expand(e.Node);
-            tree.AfterSelect += (s, e) =>
-            {
-                path.Text = (string)e.Node.Tag;
-                SelChanged(form, path.Text);
-            };
+            tree.AfterSelect += (s, e) => path.Text = (string)e.Node.Tag;
+            path.TextChanged += (s, e) => SelChanged(form, path.Text);
             form.Load += (s, e) =>
             {
                 OnInitialized?.Invoke(this, new InitializedEventArgs { hwnd = form.Handle });
