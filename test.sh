@@ -6,7 +6,14 @@ dotnet build Program.slnx
 scratch=$(mktemp -d)
 mono stubs/TransformationService/bin/Debug/TransformationService.exe 18732 002_Elnerex/clientRestrictions.config Alg1 &
 service=$!
-trap 'kill $service' EXIT
+webdav="$scratch/webdav"
+mkdir -p "$webdav"
+rclone serve webdav "$webdav" --addr 127.0.0.1:18733 --dir-cache-time 0s 2>"$scratch/webdav.log" &
+anonymous=$!
+rclone serve webdav "$webdav" --addr 127.0.0.1:18734 --dir-cache-time 0s --user explorer --pass secret 2>"$scratch/webdav-login.log" &
+login=$!
+trap 'kill $service $anonymous $login' EXIT
+export WEBDAV_FOLDER="$webdav" WEBDAV_URL=http://127.0.0.1:18733/ WEBDAV_LOGIN_URL=http://127.0.0.1:18734/ WEBDAV_USER=explorer WEBDAV_PASSWORD=secret
 export TRANSFORMATION_SERVICE_URL=http://127.0.0.1:18732/ MAPI_OUTBOX="$scratch/outbox"
 mkdir -p "$MAPI_OUTBOX"
 export DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"

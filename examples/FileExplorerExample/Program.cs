@@ -88,7 +88,7 @@ class Program
                 {
                     Control[] controls = form.Controls.Cast<Control>().ToArray();
                     object message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
-                    Console.WriteLine("  dialog: " + form.Text + " | " + (message ?? "") + " | " + string.Join(" | ", controls.Select(c => c.Text).Where(t => t.Length > 0)));
+                    Console.WriteLine("  dialog: " + string.Join(" | ", new[] { form.Text, (string)message }.Concat(controls.Select(c => c.Text)).Where(t => !string.IsNullOrEmpty(t))));
                     foreach (TextBox box in controls.OfType<TextBox>())
                     {
                         box.Text = folder;
