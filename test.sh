@@ -16,7 +16,15 @@ mkdir -p "$MAPI_OUTBOX"
 export USAGELOG_SERVER_URL=http://127.0.0.1:18731/ USAGELOG_SERVER_FOLDER="$scratch/usagelog-server"
 mono stubs/UsageLogServer/bin/Debug/UsageLogServer.exe "$USAGELOG_SERVER_URL" "$USAGELOG_SERVER_FOLDER" >"$scratch/usagelog-server.log" 2>&1 &
 pids+=($!)
-for port in 18731 18732; do
+# A real WebDAV server (rclone), anonymous and with a user name and password, for the File Explorer's tests.
+webdav="$scratch/webdav"
+mkdir -p "$webdav"
+rclone serve webdav "$webdav" --addr 127.0.0.1:18733 --dir-cache-time 0s 2>"$scratch/webdav.log" &
+pids+=($!)
+rclone serve webdav "$webdav" --addr 127.0.0.1:18734 --dir-cache-time 0s --user explorer --pass secret 2>"$scratch/webdav-login.log" &
+pids+=($!)
+export WEBDAV_FOLDER="$webdav" WEBDAV_URL=http://127.0.0.1:18733/ WEBDAV_LOGIN_URL=http://127.0.0.1:18734/ WEBDAV_USER=explorer WEBDAV_PASSWORD=secret
+for port in 18731 18732 18733 18734; do
   for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
 done
 export DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"

@@ -260,7 +260,7 @@ namespace Elnerex.WebDAVFileExplorer
            }
            finally
            {
-             Utility.Release(customproperties);
+             ComUtilities.Release(customproperties);
              customproperties = null;
            }
         }    
@@ -291,7 +291,7 @@ namespace Elnerex.WebDAVFileExplorer
         {
             if (disposing)
             {
-                Utility.Release(m_selectedTopic);
+                ComUtilities.Release(m_selectedTopic);
                 m_selectedTopic = null;
             }
         }
@@ -403,7 +403,7 @@ namespace Elnerex.WebDAVFileExplorer
                     string resourceType = list[i].Properties[DavProperty.ResourceType].Value;
                     if (list[i].Address == RemoveTrailingCharacters(pHyperlink))
                     {
-                        UpdateFolderProperties(pHyperlink, name, list[i].Properties[DavProperty.CreationDate].Value, list[i].Properties[DavProperty.GetLastModified].Value, pSelectedTopic, 1);
+                        UpdateFolderProperties(pHyperlink, name, list[i].Properties[DavProperty.CreationDate] == null ? string.Empty : list[i].Properties[DavProperty.CreationDate].Value, list[i].Properties[DavProperty.GetLastModified].Value, pSelectedTopic, 1);
                         continue;
                     }
             
@@ -459,7 +459,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             finally
              {
-                Utility.Release(subtopics);
+                ComUtilities.Release(subtopics);
                 subtopics = null;
              }
         }
