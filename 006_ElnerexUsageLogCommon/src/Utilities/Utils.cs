@@ -109,9 +109,9 @@ namespace Elnerex.UsageLog.Common.Utilities
                 return;
             }
 
-            if (!installationPath.EndsWith(@"\"))
+            if (!installationPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                installationPath += @"\";
+                installationPath += Path.DirectorySeparatorChar;
             }
 
             FileInfo procFileInfo = new FileInfo(installationPath + Constants.LogSenderApplnName);
@@ -153,9 +153,9 @@ namespace Elnerex.UsageLog.Common.Utilities
                 return;
             }
 
-            if (!installationPath.EndsWith(@"\"))
+            if (!installationPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                installationPath += @"\";
+                installationPath += Path.DirectorySeparatorChar;
             }
 
             FileInfo procFileInfo = new FileInfo(installationPath + Constants.LogSenderApplnName);

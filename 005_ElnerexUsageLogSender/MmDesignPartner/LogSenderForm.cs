@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Forms;
+using Elnerex.UsageLog.Common;
+
+namespace Elnerex.UsageLog.Sender
+{
+    /// <summary>
+    /// MmDesignPartner.exe, the log sender that Utils.StartLogSenderService starts: it sends the usage logs at start and
+    /// then every upload interval, until its window is closed (Utils.StopLogSenderService).
+    /// </summary>
+    public class LogSenderForm : Form
+    {
+        private Timer _timer = new Timer();
+
+        public LogSenderForm()
+        {
+            Text = Constants.LogSenderWindowTitle;
+            _timer.Tick += delegate { SendLog(); };
+            Load += delegate { SendLog(); };
+        }
+
+        private void SendLog()
+        {
+            _timer.Stop();
+            bool uploadFailed = false;
+            new Sender().SendLog(ref uploadFailed);
+            _timer.Interval = (int)SettingsManager.GetSettings().GetUploadInterval();
+            _timer.Start();
+        }
+
+        [STAThread]
+        public static void Main()
+        {
+            Application.Run(new LogSenderForm());
+        }
+    }
+}
