@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Elnerex.UsageLog.Common;
+using Elnerex.UsageLog.Common.Utilities;
 
 namespace Elnerex.UsageLog.Sender
 {
@@ -31,6 +32,11 @@ namespace Elnerex.UsageLog.Sender
         [STAThread]
         public static void Main()
         {
+            // One sender: under Mono a running sender's process is named after mono, so StartLogSenderService can't see it.
+            if (Utils.FindWindow(null, Constants.LogSenderWindowTitle) != 0)
+            {
+                return;
+            }
             Application.Run(new LogSenderForm());
         }
     }

@@ -96,6 +96,9 @@ namespace Elnerex.UsageLog.Sender.Tests.Service
             Assert.AreEqual(Program, RunValue());
             Assert.IsTrue(Wait(() => File.Exists(zip)));
             Assert.IsFalse(File.Exists(_files[0]));
+            log.StartLogService();
+            Thread.Sleep(3000); // a second sender would be up by now
+            Assert.AreEqual(1, Senders().Count);
 
             log.StopLogService();
 
