@@ -9,7 +9,8 @@ namespace Program.Tests
     /// <summary>
     /// Plays the person in front of the screen: every form that opens while an action runs is read
     /// (caption, message box text, control texts) and answered with the next answer given:
-    /// the captions of the radio buttons to check and the button to click, joined by '+'.
+    /// the captions of the radio buttons to check, the text to type into its text box after '=', and the button to click,
+    /// joined by '+'.
     /// </summary>
     public static class Dialogs
     {
@@ -98,6 +99,11 @@ namespace Program.Tests
             {
                 foreach (Control control in All(form))
                 {
+                    if (control is TextBox && caption.StartsWith("="))
+                    {
+                        control.Text = caption.Substring(1);
+                        break;
+                    }
                     if (control.Text.Replace("&", "") != caption)
                     {
                         continue;

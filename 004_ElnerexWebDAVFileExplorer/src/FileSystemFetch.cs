@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Elnerex.MindManager.Interop;
 
 namespace Elnerex.WebDAVFileExplorer
@@ -66,7 +65,15 @@ namespace Elnerex.WebDAVFileExplorer
             foreach (FileSystemInfo entry in GetEntries(pPath))
             {
                 names.Add(entry.Name);
-                Topic subtopic = subtopics.Find(t => Commons.IsFileExplorerBusinessTopic(t) && t.Text == entry.Name);
+                Topic subtopic = null;
+                foreach (Topic candidate in subtopics)
+                {
+                    if (Commons.IsFileExplorerBusinessTopic(candidate) && candidate.Text == entry.Name)
+                    {
+                        subtopic = candidate;
+                        break;
+                    }
+                }
                 if (subtopic == null)
                 {
                     InsertEntry(entry, pTopic, pDepth);
@@ -91,19 +98,30 @@ namespace Elnerex.WebDAVFileExplorer
             }
         }
 
-        private IEnumerable<FileSystemInfo> GetEntries(string pPath)
+        private List<FileSystemInfo> GetEntries(string pPath)
         {
             DirectoryInfo folder = new DirectoryInfo(pPath);
-            IEnumerable<FileSystemInfo> entries = new FileSystemInfo[0];
+            List<FileSystemInfo> entries = new List<FileSystemInfo>();
             if (m_fetchType == "Folder" || m_fetchType == "FileFolder")
             {
-                entries = folder.GetDirectories().OrderBy(d => d.Name);
+                entries.AddRange(SortByName(folder.GetDirectories()));
             }
             if (m_fetchType == "File" || m_fetchType == "FileFolder")
             {
-                entries = entries.Concat(folder.GetFiles().OrderBy(f => f.Name));
+                entries.AddRange(SortByName(folder.GetFiles()));
             }
             return entries;
+        }
+
+        private static FileSystemInfo[] SortByName(FileSystemInfo[] pEntries)
+        {
+            string[] names = new string[pEntries.Length];
+            for (int i = 0; i < pEntries.Length; i++)
+            {
+                names[i] = pEntries[i].Name;
+            }
+            Array.Sort(names, pEntries);
+            return pEntries;
         }
 
         private void InsertEntry(FileSystemInfo pEntry, Topic pTopic, int pDepth)

@@ -41,7 +41,7 @@ namespace Elnerex.MindManager.Interop
         {
             if (!_groups.ContainsKey(uri))
             {
-                _groups[uri] = new RibbonGroup(uri);
+                _groups[uri] = new RibbonGroup();
             }
             return _groups[uri];
         }

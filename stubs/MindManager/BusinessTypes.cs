@@ -17,7 +17,7 @@ namespace Elnerex.MindManager.Interop
             return type;
         }
 
-        public BusinessType GetBusinessType(string uri)
+        internal BusinessType GetBusinessType(string uri)
         {
             return Find(type => type.Uri == uri);
         }

@@ -40,12 +40,12 @@ namespace Elnerex.MindManager.Interop
             }
         }
 
-        /// <summary>Whether the command is drawn enabled: the host asks its UpdateState handlers.</summary>
+        /// <summary>Whether the command is drawn enabled: the host asks its UpdateState handlers, which decide (disabled unless they enable it).</summary>
         public bool Enabled
         {
             get
             {
-                bool isEnabled = true, isChecked = false;
+                bool isEnabled = false, isChecked = false;
                 if (UpdateState != null)
                 {
                     UpdateState(ref isEnabled, ref isChecked);

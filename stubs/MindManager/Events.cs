@@ -76,6 +76,7 @@ namespace Elnerex.MindManager.Interop
         public Document OpenDocument(string fileName)
         {
             Document document = Documents.Open(fileName);
+            document.Selection.Set(document.CentralTopic);
             RaiseEvent(MmEventFlags.mmEventFlagsDocumentOpened, document, null);
             return document;
         }

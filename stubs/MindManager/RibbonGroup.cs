@@ -5,13 +5,11 @@ namespace Elnerex.MindManager.Interop
 {
     public partial class RibbonGroup
     {
-        internal RibbonGroup(string uri)
+        internal RibbonGroup()
         {
-            Uri = uri;
             Controls = new List<Control>();
         }
 
-        public string Uri { get; private set; }
         public List<Control> Controls { get; private set; }
 
         public Control AddButton(Command command)

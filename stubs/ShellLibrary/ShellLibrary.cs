@@ -11,13 +11,11 @@ namespace Elnerex.WebDAVFileExplorer.ShellLibrary
     {
         public enum GetDisplayNameOfFlags : uint
         {
-            SHGDN_NORMAL = 0,
             SHGDN_FORPARSING = 0x8000
         }
 
         public struct STRRET
         {
-            public uint uType;
             public string Str;
         }
 
@@ -67,7 +65,6 @@ namespace Elnerex.WebDAVFileExplorer.ShellLibrary
 
         public class ValidateFailedEventArgs : EventArgs
         {
-            public IntPtr hwnd;
             public string invalidSel;
         }
 
@@ -118,7 +115,7 @@ namespace Elnerex.WebDAVFileExplorer.ShellLibrary
             {
                 if (form.DialogResult == DialogResult.OK && !Directory.Exists(path.Text))
                 {
-                    var args = new ValidateFailedEventArgs { hwnd = form.Handle, invalidSel = path.Text };
+                    var args = new ValidateFailedEventArgs { invalidSel = path.Text };
                     if (OnValidateFailed != null && OnValidateFailed(this, args) != 0)
                     {
                         e.Cancel = true;

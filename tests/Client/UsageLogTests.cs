@@ -149,7 +149,6 @@ namespace Program.Tests.Client
             string oldFile = Path.Combine(logFolder, "old.txt");
             Directory.CreateDirectory(logFolder);
             File.WriteAllBytes(oldFile, new byte[2 * Constants.BytesPerMegabyte]);
-            File.SetCreationTime(oldFile, DateTime.Now.AddDays(-1));
             File.WriteAllText(LogFile, new string('x', 10000));
 
             Started().Dispose();

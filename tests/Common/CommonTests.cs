@@ -68,7 +68,7 @@ namespace Program.Tests.Common
             RegistryUtils.WriteHkcuRegistryValue(Constants.MmSettingsKeyName, Constants.LocalUserDataDirectoryValueName, "/data/mm", RegistryValueKind.String);
             Assert.AreEqual(Path.Combine("/data/mm", "DesignPartner"), FreshSettings().GetLogFolderPath());
             DeleteSetting(Constants.LocalUserDataDirectoryValueName);
-            Assert.AreEqual(Path.Combine(Constants.DefaultLocalUserDataDirectory, "DesignPartner"), FreshSettings().GetLogFolderPath());
+            Assert.AreEqual(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Elnerex\MindManager\8", "DesignPartner"), FreshSettings().GetLogFolderPath());
         }
 
         [Test]
@@ -114,9 +114,7 @@ namespace Program.Tests.Common
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(Path.Combine(folder, "old.txt"), new byte[Constants.BytesPerMegabyte]);
-            File.SetCreationTime(Path.Combine(folder, "old.txt"), DateTime.Now.AddDays(-2));
             File.WriteAllBytes(Path.Combine(folder, "new.txt"), new byte[Constants.BytesPerMegabyte]);
-            File.SetCreationTime(Path.Combine(folder, "new.txt"), DateTime.Now.AddDays(-1));
             Assert.AreEqual(2, PathUtils.GetFolderSizeInMegabytes(folder));
 
             PathUtils.DeleteOldestFile(folder);

@@ -9,20 +9,20 @@ using Mm = Elnerex.MindManager.Interop;
 
 namespace Program.Tests.FileExplorer
 {
-    /// <summary>Local folders: the folder dialog opens at the (scratch) Desktop, which holds the sample folder; answered with OK.</summary>
+    /// <summary>Local folders: the sample folder is typed into the folder dialog, which is answered with OK.</summary>
     [TestFixture]
     public class LocalFolderTests : FileExplorerFixture
     {
         [SetUp]
-        public void MakeDesktop()
+        public void MakeSample()
         {
-            MakeFolder(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop));
+            MakeFolder(Path.Combine(Path.GetTempPath(), "Sample" + System.Guid.NewGuid().ToString("N")));
         }
 
         private Mm.Topic Insert(string type = "FileFolder")
         {
             var seen = new List<string>();
-            Mm.Topic topic = Drop(type, seen, "OK");
+            Mm.Topic topic = Drop(type, seen, "=" + Folder + "+OK");
             StringAssert.StartsWith("Locate the folder you want to synchronize with", seen.Single());
             return topic;
         }
@@ -54,7 +54,7 @@ namespace Program.Tests.FileExplorer
         public void ADroppedFolderMapPartTakesTheChosenFolderTwoLevelsDeep()
         {
             Mm.Topic topic = Insert();
-            AssertInserted(topic, "Desktop", Path.Combine(Folder, "Sub", "b.bin"));
+            AssertInserted(topic, Path.GetFileName(Folder), Path.Combine(Folder, "Sub", "b.bin"));
             Assert.AreEqual(Folder, topic.Hyperlink.Address);
         }
 
@@ -110,6 +110,22 @@ namespace Program.Tests.FileExplorer
                 Assert.AreEqual("Sub,a.txt,new.txt", Names(Reopen()));
                 key.DeleteValue("EnableBackgroundBusinessTopicRefresh");
             }
+        }
+
+        [Test]
+        public void DetachingATopicTakesItOutOfTheFileExplorer()
+        {
+            Mm.Command detach = App.Commands.First(c => c.RegisteredName == "businessTopicCommand");
+            Assert.IsFalse(detach.Enabled);
+            Mm.Topic topic = Insert(), a = Sub(topic, "a.txt");
+            Document.Selection.Set(a);
+            Assert.IsTrue(detach.Enabled);
+
+            detach.PerformClick();
+            Assert.IsFalse(a.get_HasAttributesNamespace(Fe));
+            File.Delete(Path.Combine(Folder, "a.txt"));
+            topic.PerformRefresh();
+            Assert.IsTrue(a.IsValid);
         }
 
         [Test]

@@ -26,13 +26,13 @@ namespace Program.Tests.Log
         [Test]
         public void AnExistingLogFileBecomesLogfileBak()
         {
+            Log4netLogger.configurationFileInfo = new FileInfo(Path.Combine(TestContext.CurrentContext.TestDirectory, "log4net.config"));
+            new Log4netLogger().Info("earlier run");
+            new Log4netLogger().Info("this run");
+
             string folder = Application.LocalUserAppDataPath;
-            File.WriteAllText(Path.Combine(folder, "earlier.txt"), "earlier run");
-
-            new AppDataFileAppender().File = "earlier.txt";
-
-            Assert.AreEqual("earlier run", File.ReadAllText(Path.Combine(folder, "logfile.bak")));
-            Assert.IsFalse(File.Exists(Path.Combine(folder, "earlier.txt")));
+            StringAssert.EndsWith("INFO  - earlier run" + Environment.NewLine, ReadShared(Path.Combine(folder, "logfile.bak")));
+            StringAssert.DoesNotContain("earlier run", ReadShared(Path.Combine(folder, "logfile.txt")));
         }
 
         [Test]

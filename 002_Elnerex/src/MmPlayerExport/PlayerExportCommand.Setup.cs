@@ -1,4 +1,3 @@
-using System;
 using Elnerex.MindManager.Interop;
 using Elnerex.MmPlayerExport.Utilities;
 

@@ -35,26 +35,54 @@ namespace Elnerex.UsageLog.Client.Environment
 
         public int X
         {
-            get { return _x; }
-            set { _x = value; }
+            get
+            {
+                return _x;
+            }
+
+            set
+            {
+                _x = value;
+            }
         }
 
         public int Y
         {
-            get { return _y; }
-            set { _y = value; }
+            get
+            {
+                return _y;
+            }
+
+            set
+            {
+                _y = value;
+            }
         }
 
         public int Width
         {
-            get { return _width; }
-            set { _width = value; }
+            get
+            {
+                return _width;
+            }
+
+            set
+            {
+                _width = value;
+            }
         }
 
         public int Height
         {
-            get { return _height; }
-            set { _height = value; }
+            get
+            {
+                return _height;
+            }
+
+            set
+            {
+                _height = value;
+            }
         }
 
         #endregion Properties

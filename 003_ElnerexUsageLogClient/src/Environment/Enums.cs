@@ -11,7 +11,8 @@ namespace Elnerex.UsageLog.Client.Environment
     }
 
     /// <summary>
-    /// MindManager's colour scheme, as stored in the ColorScheme setting.
+    /// MindManager's colour scheme, read from the ColorScheme setting. Nothing in the parts names the stored numbers:
+    /// Blue = 1, Silver = 2, Black = 3 are assumed.
     /// </summary>
     public enum MmColorScheme
     {

@@ -129,80 +129,171 @@ namespace Elnerex.UsageLog.Client.Environment
 
         public OperatingSystemInfo OperatingSystem
         {
-            get { return _operatingSystem; }
-            set { _operatingSystem = value; }
+            get
+            {
+                return _operatingSystem;
+            }
+
+            set
+            {
+                _operatingSystem = value;
+            }
         }
 
         public PhysicalMemoryInfo PhysicalMemory
         {
-            get { return _physicalMemory; }
-            set { _physicalMemory = value; }
+            get
+            {
+                return _physicalMemory;
+            }
+
+            set
+            {
+                _physicalMemory = value;
+            }
         }
 
         public HardDiskInfo HardDisks
         {
-            get { return _hardDisks; }
-            set { _hardDisks = value; }
+            get
+            {
+                return _hardDisks;
+            }
+
+            set
+            {
+                _hardDisks = value;
+            }
         }
 
         public VideoInfo Video
         {
-            get { return _video; }
-            set { _video = value; }
+            get
+            {
+                return _video;
+            }
+
+            set
+            {
+                _video = value;
+            }
         }
 
         public MindManagerInfo MindManager
         {
-            get { return _mindManager; }
-            set { _mindManager = value; }
+            get
+            {
+                return _mindManager;
+            }
+
+            set
+            {
+                _mindManager = value;
+            }
         }
 
         public AddInsInfo AddIns
         {
-            get { return _addIns; }
-            set { _addIns = value; }
+            get
+            {
+                return _addIns;
+            }
+
+            set
+            {
+                _addIns = value;
+            }
         }
 
         public QatInfo Qat
         {
-            get { return _qat; }
-            set { _qat = value; }
+            get
+            {
+                return _qat;
+            }
+
+            set
+            {
+                _qat = value;
+            }
         }
 
         public RibbonInfo Ribbon
         {
-            get { return _ribbon; }
-            set { _ribbon = value; }
+            get
+            {
+                return _ribbon;
+            }
+
+            set
+            {
+                _ribbon = value;
+            }
         }
 
         public TaskPaneInfo TaskPane
         {
-            get { return _taskPane; }
-            set { _taskPane = value; }
+            get
+            {
+                return _taskPane;
+            }
+
+            set
+            {
+                _taskPane = value;
+            }
         }
 
         public WindowInfo Window
         {
-            get { return _window; }
-            set { _window = value; }
+            get
+            {
+                return _window;
+            }
+
+            set
+            {
+                _window = value;
+            }
         }
 
         public PanAndZoomInfo PanAndZoom
         {
-            get { return _panAndZoom; }
-            set { _panAndZoom = value; }
+            get
+            {
+                return _panAndZoom;
+            }
+
+            set
+            {
+                _panAndZoom = value;
+            }
         }
 
         public PurchasedStatusInfo PurchasedStatus
         {
-            get { return _purchasedStatus; }
-            set { _purchasedStatus = value; }
+            get
+            {
+                return _purchasedStatus;
+            }
+
+            set
+            {
+                _purchasedStatus = value;
+            }
         }
 
         public AutomaticSignInInfo AutomaticSignIn
         {
-            get { return _automaticSignIn; }
-            set { _automaticSignIn = value; }
+            get
+            {
+                return _automaticSignIn;
+            }
+
+            set
+            {
+                _automaticSignIn = value;
+            }
         }
 
         #endregion Properties

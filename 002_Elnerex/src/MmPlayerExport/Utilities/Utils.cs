@@ -23,6 +23,10 @@ namespace Elnerex.MmPlayerExport.Utilities
         /// Builds the transformation service's URI: the base URI with the source- and target-format parameters,
         /// whose names and format URIs are read from the registry.
         /// </summary>
+        /// <param name="baseUri">The transformation service's base URI.</param>
+        /// <param name="source">The format sent to the service.</param>
+        /// <param name="target">The format the service returns.</param>
+        /// <returns>The URI to post the map to.</returns>
         public static string BuildUri(string baseUri, Format source, Format target)
         {
             return baseUri + "?" + ReadSetting(Constants.SourceFormatParameterKeyName, Constants.DefaultSourceFormatParameter)
@@ -31,6 +35,11 @@ namespace Elnerex.MmPlayerExport.Utilities
                 + "=" + Uri.EscapeDataString(FormatUri(target));
         }
 
+        /// <summary>
+        /// Reads a format's URI from the registry, writing its default when it is missing.
+        /// </summary>
+        /// <param name="format">The format.</param>
+        /// <returns>The format's URI.</returns>
         private static string FormatUri(Format format)
         {
             switch (format)
@@ -44,6 +53,12 @@ namespace Elnerex.MmPlayerExport.Utilities
             }
         }
 
+        /// <summary>
+        /// Reads a setting from the registry, writing its default when it is missing.
+        /// </summary>
+        /// <param name="keyName">The setting's name.</param>
+        /// <param name="defaultValue">The value written when the setting is missing.</param>
+        /// <returns>The setting's value.</returns>
         private static string ReadSetting(string keyName, string defaultValue)
         {
             return RegistryUtils.InitializeRegistryValue(keyName, defaultValue, RegistryValueKind.String).ToString();
