@@ -51,6 +51,10 @@ namespace Elnerex.UsageLog.Sender
                 errMessage = ex.Message;
                 return false;
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
     }
 }

@@ -135,10 +135,9 @@ namespace Elnerex.UsageLog.Sender
                         return false;
                     if (!SendGETRequest())
                         return false;
-                    if (SendUploadRequest())
-                    {
-                        DeleteUploadedFile();
-                    }
+                    if (!SendUploadRequest())
+                        return false;
+                    DeleteUploadedFile();
                     ResetFailedAttemps();
                     return true;
                 }
@@ -256,12 +255,18 @@ namespace Elnerex.UsageLog.Sender
 
         private bool AuthenticateServerResponse()
         {
-            ParseResponseStream();
-            _clientResponse = new byte[MESSAGE_SIZE];
+            try
+            {
+                ParseResponseStream();
+                _clientResponse = new byte[MESSAGE_SIZE];
 
-            bool b = LoggerSecurityWrapper.ClientProcessServerResponse(_orignalMessage, _serverResponse, _serverChallenge, _clientResponse);
-            _webResponse.Close();
-            return b;
+                bool b = LoggerSecurityWrapper.ClientProcessServerResponse(_orignalMessage, _serverResponse, _serverChallenge, _clientResponse);
+                return b;
+            }
+            finally
+            {
+                _webResponse.Close();
+            }
         }
 
         internal void GetFileName()
@@ -357,9 +362,16 @@ namespace Elnerex.UsageLog.Sender
         {
             //Adding content to WEBRequest
             Stream stream = _request.GetRequestStream();
-            stream.Write(_clientResponse, 0, _clientResponse.Length);
+            try
+            {
+                stream.Write(_clientResponse, 0, _clientResponse.Length);
 
-            return UploadFile();
+                return UploadFile();
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         internal bool SendUploadRequest()

@@ -31,7 +31,7 @@ namespace Elnerex.UsageLog.Sender.Tests
 
             using (FileStream inFile = new FileStream("TestData.xml", FileMode.Open))
             {
-                FileStream outFile = new FileStream(_logOutFileName, FileMode.OpenOrCreate);
+                FileStream outFile = new FileStream(_logOutFileName, FileMode.Create);
                 Byte[] b = new Byte[inFile.Length];
                 inFile.Read(b, 0, b.Length);
                 outFile.Write(b, 0, b.Length);
@@ -51,7 +51,7 @@ namespace Elnerex.UsageLog.Sender.Tests
         {
            
             _sender.GetFileName();
-            Assert.AreNotSame("", _sender.FileName);
+            Assert.AreNotEqual("", _sender.FileName);
         }
 
         [Test]
