@@ -40,7 +40,7 @@ namespace MindManagerViewer.Log
 						}
 						catch (Exception ex)
 						{
-							Logger.Error(
+							this.ErrorHandler.Error(
  								"634130A1-5D42-43D9-BB00-6D56BF1FFF4A",
  								ex);
 						}

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using MindManagerViewer.Log;
 using NUnit.Framework;
@@ -33,6 +34,25 @@ namespace Program.Tests.Log
             string folder = Application.LocalUserAppDataPath;
             StringAssert.EndsWith("INFO  - earlier run" + Environment.NewLine, ReadShared(Path.Combine(folder, "logfile.bak")));
             StringAssert.DoesNotContain("earlier run", ReadShared(Path.Combine(folder, "logfile.txt")));
+        }
+
+        [Test]
+        public void AFailedMoveToLogfileBakStillLetsTheFirstLoggerStart()
+        {
+            Log4netLogger.configurationFileInfo = new FileInfo(Path.Combine(TestContext.CurrentContext.TestDirectory, "log4net.config"));
+            string folder = Application.LocalUserAppDataPath;
+            File.AppendAllText(Path.Combine(folder, "logfile.txt"), "");
+            Directory.CreateDirectory(Path.Combine(folder, "logfile.bak"));
+            typeof(Logger).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            try
+            {
+                Logger.Info("after a failed move");
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(folder, "logfile.bak"));
+            }
+            StringAssert.Contains("INFO  - after a failed move", ReadShared(Path.Combine(folder, "logfile.txt")));
         }
 
         [Test]
