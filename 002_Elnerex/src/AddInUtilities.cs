@@ -69,6 +69,7 @@ namespace Elnerex
             
             // Read the value for the key
             valueForKeyName = loadSaveDialogRegkey.GetValue("InternetConnectionEnabled");
+            loadSaveDialogRegkey.Close();
             if (valueForKeyName == null)
             {
                 // Validate this key for local machine.
@@ -102,6 +103,7 @@ namespace Elnerex
 
             // Read the value for the key
             var valueLocalMachine = loadSaveDialogValueLocalmachine.GetValue("InternetConnectionEnabled");
+            loadSaveDialogValueLocalmachine.Close();
             if (valueLocalMachine == null)
             {
                 // Value true

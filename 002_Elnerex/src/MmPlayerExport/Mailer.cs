@@ -9,6 +9,7 @@ namespace Elnerex.MmPlayerExport
     /// </summary>
     public static class Mailer
     {
+        private const int MAPI_USER_ABORT = 1;
         private const int MAPI_LOGON_UI = 0x1;
         private const int MAPI_DIALOG = 0x8;
 
@@ -44,7 +45,7 @@ namespace Elnerex.MmPlayerExport
         private static extern int MAPISendMail(IntPtr session, IntPtr uiParam, MapiMessage message, int flags, int reserved);
 
         /// <summary>
-        /// Opens a new mail with the file attached.
+        /// Opens a new mail with the file attached; throws when the mail program fails.
         /// </summary>
         public static void CreateEmail(string file)
         {
@@ -54,7 +55,11 @@ namespace Elnerex.MmPlayerExport
             {
                 Marshal.StructureToPtr(attachment, files, false);
                 MapiMessage message = new MapiMessage { subject = Path.GetFileName(file), fileCount = 1, files = files };
-                MAPISendMail(IntPtr.Zero, IntPtr.Zero, message, MAPI_LOGON_UI | MAPI_DIALOG, 0);
+                int error = MAPISendMail(IntPtr.Zero, IntPtr.Zero, message, MAPI_LOGON_UI | MAPI_DIALOG, 0);
+                if (error > MAPI_USER_ABORT)
+                {
+                    throw new Exception("The mail could not be created (Simple MAPI error " + error + ").");
+                }
             }
             finally
             {

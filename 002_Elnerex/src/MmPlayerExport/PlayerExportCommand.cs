@@ -181,6 +181,7 @@ namespace Elnerex.MmPlayerExport
         public void Execute(Document document, string filename, out bool isSucceeded, bool openOnComplete)
         {
             _document = document;
+            _exception = null;
             _openOnComplete= openOnComplete;
             _filename = filename;
             _fileName = Path.GetFileName(filename);
@@ -189,6 +190,8 @@ namespace Elnerex.MmPlayerExport
             Thread thread = new Thread(new ThreadStart(this.BackgroundExecute));
             thread.IsBackground = true;
             thread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
+            // The thread closes the dialog through BeginInvoke, which needs the dialog's handle.
+            IntPtr handle = _progressDialog.Handle;
             thread.Start();
 
             _progressDialog.ShowDialog();
@@ -496,7 +499,10 @@ namespace Elnerex.MmPlayerExport
                 bool isSucceeded = false;
                 Execute(_application.ActiveDocument, fileName, out isSucceeded, false);
 
-                Mailer.CreateEmail(fileName);
+                if (isSucceeded)
+                {
+                    Mailer.CreateEmail(fileName);
+                }
             }
             ComUtilities.Release(dialog);
             dialog = null;
