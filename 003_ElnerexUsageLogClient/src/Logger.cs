@@ -124,12 +124,17 @@ namespace Elnerex.UsageLog.Client
             _logWriter.Close();
 
             string fileDestination = SettingsManager.GetSettings().GetLogFilePath();
-            File.Move(fileDestination, archiveFile);
+            try
+            {
+                File.Move(fileDestination, archiveFile);
 
-            CheckLogFolderSize();
-
-            // create a new one.
-            _logWriter = new StreamWriter(fileDestination, true);
+                CheckLogFolderSize();
+            }
+            finally
+            {
+                // create a new one.
+                _logWriter = new StreamWriter(fileDestination, true);
+            }
             _logFileSize = 0;
         }
 

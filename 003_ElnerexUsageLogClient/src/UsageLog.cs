@@ -68,8 +68,12 @@ namespace Elnerex.UsageLog.Client
         /// </summary>
         public void Dispose()
         {
-            _logger.Dispose();
+            if (_logger != null)
+            {
+                _logger.Dispose();
+            }
             _logger = null;
+            _isInitialized = false;
         }
 
         /// <summary>

@@ -111,6 +111,8 @@ namespace Program.Tests.Client
             log.ShutDown();
             Assert.AreEqual(0, new FileInfo(LogFile).Length);
             log.Dispose();
+            log.Dispose();
+            new UsageLog().Dispose();
 
             CollectionAssert.AreEqual(new[] { "Application Startup", null, "Open", "Application Shutdown" }, Names());
         }
