@@ -175,7 +175,7 @@ namespace Elnerex.UsageLog.Common
                 {
                     _logFileSizeLimit = Constants.DefaultLogFileSizeLimit;
                     RegistryUtils.WriteHkcuRegistryValue(Constants.MmSettingsKeyName,
-                        Constants.UsageLogFileSizeLimitValueName, Constants.DefaultLogFileSizeLimit, RegistryValueKind.DWord);
+                        Constants.UsageLogFileSizeLimitValueName, Constants.DefaultLogFileSizeLimit, RegistryValueKind.QWord);
                 }
             }
             return _logFileSizeLimit;
@@ -296,17 +296,23 @@ namespace Elnerex.UsageLog.Common
 
             // WMI : Root\CIMv2 
             //      Class : Win32_ComputerSystem
-            ManagementClass managementClass = new ManagementClass("Win32_ComputerSystem");
-            ManagementObjectCollection managementObjColl = managementClass.GetInstances();
-
-            foreach (ManagementObject managementObject in managementObjColl)
+            using (ManagementClass managementClass = new ManagementClass("Win32_ComputerSystem"))
+            using (ManagementObjectCollection managementObjColl = managementClass.GetInstances())
             {
-                string fullname = (string)managementObject["Username"];
-                if (!string.IsNullOrEmpty(fullname))
+                foreach (ManagementObject managementObject in managementObjColl)
                 {
-                    username = fullname;
-                    break;
+                    string fullname = (string)managementObject["Username"];
+                    if (!string.IsNullOrEmpty(fullname))
+                    {
+                        username = fullname;
+                        break;
+                    }
                 }
+            }
+
+            if (username == null)
+            {
+                return null;
             }
 
             int index = username.LastIndexOf(@"\");

@@ -79,13 +79,22 @@ namespace Program.Tests.Common
             string file = Path.Combine(folder, "log.txt");
             File.WriteAllText(file, "<LogEntry>usage</LogEntry>");
 
-            string compressed = file;
-            Assert.IsTrue(Compression.CompressFile(ref compressed, true, null));
+            string compressed = file, error = null;
+            Assert.IsTrue(Compression.CompressFile(ref compressed, true, ref error));
             Assert.AreEqual(file + ".gzip", compressed);
-            Assert.IsTrue(Compression.DecompressFile(compressed, Path.Combine(folder, "back.txt"), true, null));
+            Assert.IsTrue(Compression.DecompressFile(compressed, Path.Combine(folder, "back.txt"), true, ref error));
 
             Assert.AreEqual("<LogEntry>usage</LogEntry>", File.ReadAllText(Path.Combine(folder, "back.txt")));
-            Assert.IsFalse(Compression.DecompressFile(Path.Combine(folder, "missing.gzip"), Path.Combine(folder, "x.txt"), true, null));
+            Assert.IsFalse(Compression.DecompressFile(Path.Combine(folder, "missing.gzip"), Path.Combine(folder, "x.txt"), true, ref error));
+
+            // Compressed again over the .gzip: overwritten when asked (a shorter file leaves none of the old bytes), else refused.
+            File.WriteAllText(file, "<LogEntry/>");
+            compressed = file;
+            Assert.IsTrue(Compression.CompressFile(ref compressed, true, ref error));
+            compressed = file;
+            Assert.IsFalse(Compression.CompressFile(ref compressed, false, ref error));
+            Assert.IsTrue(Compression.DecompressFile(compressed, Path.Combine(folder, "back.txt"), true, ref error));
+            Assert.AreEqual("<LogEntry/>", File.ReadAllText(Path.Combine(folder, "back.txt")));
         }
 
         [Test]

@@ -6,7 +6,7 @@ namespace Elnerex.UsageLog.Common.Utilities
 {
     public static class Compression
     {
-        public static bool CompressFile(ref string fullFileName, bool overwrite, string errMessage)
+        public static bool CompressFile(ref string fullFileName, bool overwrite, ref string errMessage)
         {
             try
             {
@@ -21,11 +21,11 @@ namespace Elnerex.UsageLog.Common.Utilities
 
                 if (overwrite == true)
                 {
-                    filestrm = new FileStream(fullFileName, FileMode.CreateNew);
+                    filestrm = new FileStream(fullFileName, FileMode.Create);
                 }
                 else
                 {
-                    filestrm = new FileStream(fullFileName, FileMode.OpenOrCreate);
+                    filestrm = new FileStream(fullFileName, FileMode.CreateNew);
                 }
 
                 GZipStream gzstrm = new GZipStream(filestrm, CompressionMode.Compress);
@@ -40,26 +40,26 @@ namespace Elnerex.UsageLog.Common.Utilities
             }
         }
 
-        public static bool DecompressFile(string inputFileName, string outputFileName, bool overwrite, string errMessage)
+        public static bool DecompressFile(string inputFileName, string outputFileName, bool overwrite, ref string errMessage)
         {
             try
             {
                 FileInfo fileInfo = new FileInfo(inputFileName);
 
-                FileStream inFile = new FileStream(fileInfo.FullName, FileMode.Open);
-                GZipStream gzFile = new GZipStream(inFile, CompressionMode.Decompress, true);
-
-                FileStream outFile = new FileStream(outputFileName, FileMode.Create);
-
-                int mybyte;
-                while ((mybyte = gzFile.ReadByte()) != -1)
+                using (FileStream inFile = new FileStream(fileInfo.FullName, FileMode.Open))
+                using (GZipStream gzFile = new GZipStream(inFile, CompressionMode.Decompress, true))
+                using (FileStream outFile = new FileStream(outputFileName, overwrite ? FileMode.Create : FileMode.CreateNew))
                 {
-                    outFile.WriteByte((byte)mybyte);
-                }
+                    int mybyte;
+                    while ((mybyte = gzFile.ReadByte()) != -1)
+                    {
+                        outFile.WriteByte((byte)mybyte);
+                    }
 
-                inFile.Close();
-                outFile.Close();
-                gzFile.Close();
+                    inFile.Close();
+                    outFile.Close();
+                    gzFile.Close();
+                }
 
                 return true;
             }

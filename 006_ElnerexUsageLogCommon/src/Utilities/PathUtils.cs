@@ -23,7 +23,10 @@ namespace Elnerex.UsageLog.Common.Utilities
                         fileInfoObj = fileInfo;
                     }
                 }
-                File.Delete(fileInfoObj.FullName);
+                if (fileInfoObj != null)
+                {
+                    File.Delete(fileInfoObj.FullName);
+                }
             }
             catch
             {

@@ -133,6 +133,7 @@ namespace Elnerex.UsageLog.Common.Utilities
             process.StartInfo.FileName = procFileInfo.FullName;
             process.EnableRaisingEvents = true;
             process.Start();
+            process.Dispose();
 
             //Add Registry key to Run
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.WinStartUpApplns, true))
