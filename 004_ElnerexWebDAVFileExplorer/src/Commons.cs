@@ -143,7 +143,7 @@ namespace Elnerex.WebDAVFileExplorer
             if (psize == "" || psize == string.Empty) return "0 " + GetResourceString("KiloByte");
             try
             {
-                int lFilesize = Convert.ToInt32(psize);
+                long lFilesize = Convert.ToInt64(psize);
                 if (lFilesize == 0)
                 {
                     return "0  " + GetResourceString("KiloByte");
@@ -180,7 +180,7 @@ namespace Elnerex.WebDAVFileExplorer
         /// </summary>
         /// <param name="size"></param>
         /// <returns></returns>
-        internal static decimal RoundMB(int size)
+        internal static decimal RoundMB(long size)
         {
 
             float lDecsize = ((size / 1048576f));
@@ -208,7 +208,7 @@ namespace Elnerex.WebDAVFileExplorer
         /// </summary>
         /// <param name="size"></param>
         /// <returns></returns>
-        internal static decimal RoundKB(int size)
+        internal static decimal RoundKB(long size)
         {
 
 
@@ -292,7 +292,7 @@ namespace Elnerex.WebDAVFileExplorer
         internal static bool IsHTTPLink(String pHyperlink)
         {
 
-            if (pHyperlink.ToLower().IndexOf("http", 0) != -1)
+            if (pHyperlink.ToLower().StartsWith("http"))
             {
                 return true;
             }
@@ -312,7 +312,7 @@ namespace Elnerex.WebDAVFileExplorer
             DateTime lDateToday = System.DateTime.Now;
             if ((!lDateToday.IsDaylightSavingTime()) && (pTime.IsDaylightSavingTime()))
             {
-                return pTime.ToShortDateString() + " " + pTime.AddHours(-1).ToShortTimeString();
+                return pTime.AddHours(-1).ToShortDateString() + " " + pTime.AddHours(-1).ToShortTimeString();
             }
 
             return pTime.ToShortDateString() + " " + pTime.ToShortTimeString();

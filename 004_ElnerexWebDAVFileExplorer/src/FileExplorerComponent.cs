@@ -67,7 +67,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
         }
 
@@ -120,16 +120,18 @@ namespace Elnerex.WebDAVFileExplorer
         private bool IsBusinessTopicsAutoRefreshON()
         {
             string openKeyName = "Software\\Elnerex\\MindManager\\8\\Settings";
-            RegistryKey subKey = Registry.CurrentUser.OpenSubKey(openKeyName);
-            if ((subKey == null) || (subKey.GetValue("EnableBackgroundBusinessTopicRefresh") == null))
+            using (RegistryKey subKey = Registry.CurrentUser.OpenSubKey(openKeyName))
             {
-                return true;
+                if ((subKey == null) || (subKey.GetValue("EnableBackgroundBusinessTopicRefresh") == null))
+                {
+                    return true;
+                }
+                if (subKey.GetValue("EnableBackgroundBusinessTopicRefresh").ToString() == "0")
+                {
+                    return false;
+                }
+                return (!(subKey.GetValue("EnableBackgroundBusinessTopicRefresh").ToString() == "1") || true);
             }
-            if (subKey.GetValue("EnableBackgroundBusinessTopicRefresh").ToString() == "0")
-            {
-                return false;
-            }
-            return (!(subKey.GetValue("EnableBackgroundBusinessTopicRefresh").ToString() == "1") || true);
         }
 
         private void transaction_Execute(Document pDocument)
@@ -243,7 +245,7 @@ namespace Elnerex.WebDAVFileExplorer
             }
             finally
             {
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = Cursors.Default;
             }
 
         }

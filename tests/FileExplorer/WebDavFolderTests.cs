@@ -56,6 +56,19 @@ namespace Program.Tests.FileExplorer
         }
 
         [Test]
+        public void RefreshingTopicsWhoseFolderIsGoneFromTheServerSaysWhy()
+        {
+            Mm.Topic sub = Sub(Insert("WEBDAV_URL", new List<string>()), "Sub"), b = Sub(sub, "b.bin");
+            Directory.Delete(Path.Combine(Folder, "Sub"), true);
+
+            var seen = Dialogs.Answer(() => { sub.PerformRefresh(); b.PerformRefresh(); }, "OK", "OK");
+
+            Assert.AreEqual(2, seen.Count);
+            Assert.AreEqual("No Link | Live Editing is not enabled for this server | OK", seen[0]);
+            StringAssert.StartsWith("Elnerex MindManager | The remote server returned an error: (404) Not Found.", seen[1]);
+        }
+
+        [Test]
         public void AServerAskingForCredentialsGetsThePromptsAnswer()
         {
             Environment.SetEnvironmentVariable("CREDUI_USERNAME", Environment.GetEnvironmentVariable("WEBDAV_USER"));
