@@ -55,10 +55,6 @@ namespace Elnerex.UsageLog.Common.Utilities
                     {
                         outFile.WriteByte((byte)mybyte);
                     }
-
-                    inFile.Close();
-                    outFile.Close();
-                    gzFile.Close();
                 }
 
                 return true;
