@@ -185,9 +185,9 @@ namespace Elnerex.UsageLog.Common
         {
             if (_serverUri == null)
             {
-                string hkcuUriString = (string)RegistryUtils.ReadHklmRegistryValue(
+                string hklmUriString = (string)RegistryUtils.ReadHklmRegistryValue(
                     Constants.MmSettingsKeyName, Constants.UsageLogServerUriValueName);
-                if (string.IsNullOrEmpty(hkcuUriString))
+                if (string.IsNullOrEmpty(hklmUriString))
                 {
                     _serverUri = new Uri(Constants.DefaultServerUri);
                     RegistryUtils.WriteHklmRegistryValue(Constants.MmSettingsKeyName,
@@ -195,7 +195,7 @@ namespace Elnerex.UsageLog.Common
                 }
                 else
                 {
-                    _serverUri = new Uri(hkcuUriString);
+                    _serverUri = new Uri(hklmUriString);
                 }
             }
             return _serverUri;

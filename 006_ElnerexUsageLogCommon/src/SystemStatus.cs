@@ -16,12 +16,12 @@ namespace Elnerex.UsageLog.Common
 
         [DllImport("wininet.dll", SetLastError = true, CharSet = CharSet.Ansi,
             ExactSpelling = true)]
-        static extern bool InternetGetConnectedState(ref int lpSFlags, int dwReserved);
+        static extern bool InternetGetConnectedState(ref int lpdwFlags, int dwReserved);
 
         public static bool IsConnected()
         {
-            int lpSexFlags = 0;  // must be null or 4 bytes
-            if (InternetGetConnectedState(ref lpSexFlags, 0))
+            int flags = 0;  // must be null or 4 bytes
+            if (InternetGetConnectedState(ref flags, 0))
             {
                 return true;
             }

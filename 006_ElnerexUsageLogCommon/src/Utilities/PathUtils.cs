@@ -51,7 +51,7 @@ namespace Elnerex.UsageLog.Common.Utilities
             {
                 throw;
             }
-            // (Note:) Convert File size in bytes to megabytes
+            // Convert File size in bytes to megabytes
             return size / Constants.BytesPerMegabyte;
         }
     }

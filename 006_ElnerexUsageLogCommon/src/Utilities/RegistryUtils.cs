@@ -99,7 +99,7 @@ namespace Elnerex.UsageLog.Common.Utilities
 
             try
             {
-                // (Note:) CreateSubKey opens the key writable, creating it if needed
+                // CreateSubKey opens the key writable, creating it if needed
                 using (RegistryKey key = hive.CreateSubKey(keyName))
                 {
                     key.SetValue(valueName, value, kind);
@@ -156,21 +156,21 @@ namespace Elnerex.UsageLog.Common.Utilities
         public static object InitializeRegistryValue(RegistryKey hive, string keyName, string valueName,
             object defaultValue, RegistryValueKind kind)
         {
-            // (Note:) Defaults-or-Setting value is given to the user
-            object hkcuValue = defaultValue;
+            // Defaults-or-Setting value is given to the user
+            object value = defaultValue;
 
-            object hklmValue = ReadRegistryValue(hive, keyName, valueName);
+            object storedValue = ReadRegistryValue(hive, keyName, valueName);
 
-            if (hklmValue == null)
+            if (storedValue == null)
             {
                 WriteRegistryValue(hive, keyName, valueName, defaultValue, kind);
             }
             else
             {
-                hkcuValue = hklmValue;
+                value = storedValue;
             }
 
-            return hkcuValue;
+            return value;
         }
     }
 
