@@ -117,23 +117,23 @@ namespace Elnerex.UsageLog.Client
 
         internal void Archive()
         {
-            string writeToFile = SettingsManager.GetSettings().GetLogArchiveFilename();
-            string archiveFile = Path.Combine(SettingsManager.GetSettings().GetLogFolderPath(), writeToFile);
+            string archiveFilename = SettingsManager.GetSettings().GetLogArchiveFilename();
+            string archiveFile = Path.Combine(SettingsManager.GetSettings().GetLogFolderPath(), archiveFilename);
 
             Flush();
             _logWriter.Close();
 
-            string fileDestination = SettingsManager.GetSettings().GetLogFilePath();
+            string logFilePath = SettingsManager.GetSettings().GetLogFilePath();
             try
             {
-                File.Move(fileDestination, archiveFile);
+                File.Move(logFilePath, archiveFile);
 
                 CheckLogFolderSize();
             }
             finally
             {
                 // create a new one.
-                _logWriter = new StreamWriter(fileDestination, true);
+                _logWriter = new StreamWriter(logFilePath, true);
             }
             _logFileSize = 0;
         }

@@ -215,7 +215,7 @@ namespace Elnerex.UsageLog.Client
         private void Initialize()
         {
             // Load settings
-            this._language = Convert.ToString(RegistryUtils.ReadHklmRegistryValue("Software\\Elnerex\\MindManager\\8\\Settings\\", "ResourceLanguage"));
+            this._language = Convert.ToString(RegistryUtils.ReadHklmRegistryValue(Constants.MmSettingsKeyName, Constants.ResourceLanguageValueName));
 
             // Initialize Logger Context
             this.InitializeLogger();

@@ -21,9 +21,9 @@ namespace Elnerex.UsageLog.Client.Environment
         {
         }
 
-        public AutomaticSignInInfo(bool automamaticSignIn)
+        public AutomaticSignInInfo(bool automaticSignIn)
         {
-            _automaticSignIn = automamaticSignIn;
+            _automaticSignIn = automaticSignIn;
         }
 
         #endregion Constructors

@@ -1,4 +1,5 @@
 using System;
+using Elnerex.UsageLog.Common;
 using Elnerex.UsageLog.Common.Utilities;
 
 namespace Elnerex.UsageLog.Client.Environment
@@ -37,9 +38,9 @@ namespace Elnerex.UsageLog.Client.Environment
             // Acquire version, installationdate and colorscheme.
             try
             {
-                string productVersionMajor = Convert.ToString(RegistryUtils.ReadHklmRegistryValue("Software\\Elnerex\\MindManager\\8\\Settings\\", "ProductVersionMajor"));
-                string productVersionMinor = Convert.ToString(RegistryUtils.ReadHklmRegistryValue("Software\\Elnerex\\MindManager\\8\\Settings\\", "ProductVersionMinor"));
-                string productVersionBuild = Convert.ToString(RegistryUtils.ReadHklmRegistryValue("Software\\Elnerex\\MindManager\\8\\Settings\\", "ProductVersionBuild"));
+                string productVersionMajor = Convert.ToString(RegistryUtils.ReadHklmRegistryValue(Constants.MmSettingsKeyName, Constants.ProductVersionMajorValueName));
+                string productVersionMinor = Convert.ToString(RegistryUtils.ReadHklmRegistryValue(Constants.MmSettingsKeyName, Constants.ProductVersionMinorValueName));
+                string productVersionBuild = Convert.ToString(RegistryUtils.ReadHklmRegistryValue(Constants.MmSettingsKeyName, Constants.ProductVersionBuildValueName));
 
                 _version = string.Format("{0}.{1}.{2}", productVersionMajor, productVersionMinor, productVersionBuild);
             }
@@ -60,7 +61,7 @@ namespace Elnerex.UsageLog.Client.Environment
 
             try
             {
-                _colorScheme = (MmColorScheme)RegistryUtils.ReadHkcuRegistryValue("Software\\Elnerex\\MindManager\\8\\Settings\\", "ColorScheme");
+                _colorScheme = (MmColorScheme)RegistryUtils.ReadHkcuRegistryValue(Constants.MmSettingsKeyName, "ColorScheme");
             }
             catch
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Management;
+using Elnerex.UsageLog.Common;
 
 namespace Elnerex.UsageLog.Client.Environment
 {
@@ -63,8 +64,8 @@ namespace Elnerex.UsageLog.Client.Environment
                     }
                 }
 
-                _total = _total * 1024;
-                _free = _free * 1024;
+                _total = _total * Constants.BytesPerKilobyte;
+                _free = _free * Constants.BytesPerKilobyte;
             }
             catch (UnauthorizedAccessException)
             {

@@ -16,7 +16,7 @@ namespace Elnerex.UsageLog.Client.Environment
         #region Constructors
 
         public TaskPaneInfo()
-            : this((string)null)
+            : this(null)
         {
         }
 
