@@ -41,7 +41,7 @@ namespace Elnerex.UsageLog.Sender
             try
             {
                 FileInfo fileInfo = new FileInfo(fileName);
-                client.UploadFile(_URIAddress + fileInfo.Name.ToString(), "PUT", fileInfo.FullName.ToString());
+                client.UploadFile(_URIAddress + fileInfo.Name, "PUT", fileInfo.FullName);
 
                 return true;
 

@@ -17,7 +17,7 @@ namespace Elnerex.UsageLog.Sender
 
         private string _fileName;
         private CookieContainer _container;
-        private StringBuilder _orignalMessage;
+        private StringBuilder _originalMessage;
         private byte[] _clientChallenge;
         private byte[] _serverResponse;
         private byte[] _serverChallenge;
@@ -138,7 +138,7 @@ namespace Elnerex.UsageLog.Sender
                     if (!SendUploadRequest())
                         return false;
                     DeleteUploadedFile();
-                    ResetFailedAttemps();
+                    ResetFailedAttempts();
                     return true;
                 }
              }
@@ -177,9 +177,9 @@ namespace Elnerex.UsageLog.Sender
         internal bool SendGETRequest()
         {
             this.GetHTTPWebRequest();
-            _orignalMessage = new StringBuilder(MESSAGE_SIZE);
+            _originalMessage = new StringBuilder(MESSAGE_SIZE);
             _clientChallenge = new byte[ENCMESSAGE_SIZE];
-            LoggerSecurityWrapper.GetClientChallengeMessage(_orignalMessage, _clientChallenge);
+            LoggerSecurityWrapper.GetClientChallengeMessage(_originalMessage, _clientChallenge);
 
             System.IO.Stream requestStream;
             requestStream = _request.GetRequestStream();
@@ -260,8 +260,7 @@ namespace Elnerex.UsageLog.Sender
                 ParseResponseStream();
                 _clientResponse = new byte[MESSAGE_SIZE];
 
-                bool b = LoggerSecurityWrapper.ClientProcessServerResponse(_orignalMessage, _serverResponse, _serverChallenge, _clientResponse);
-                return b;
+                return LoggerSecurityWrapper.ClientProcessServerResponse(_originalMessage, _serverResponse, _serverChallenge, _clientResponse);
             }
             finally
             {
@@ -410,10 +409,10 @@ namespace Elnerex.UsageLog.Sender
             _request.Headers.Add(fileNameHeader.ToString(), fileName);
         }
 
-        private void ResetFailedAttemps()
+        private void ResetFailedAttempts()
         {
             int numFailedAttempts = 0;
-            long uploadInterval = 4 * 60 * 60 * 1000; // reset to 4 hours.
+            long uploadInterval = Constants.DefaultUploadInterval; // reset to 4 hours.
             SettingsManager.GetSettings().SetUploadInterval(uploadInterval);
             SettingsManager.GetSettings().SetFailedAttempts(numFailedAttempts);
 
@@ -428,11 +427,11 @@ namespace Elnerex.UsageLog.Sender
             int uploadFailedAttempts = SettingsManager.GetSettings().GetFailedAttempts();
             uploadFailedAttempts++;
             
-            if (uploadFailedAttempts >= 10)
+            if (uploadFailedAttempts >= Constants.MaxFailedAttempts)
             {
                 long uploadInterval = SettingsManager.GetSettings().GetUploadInterval();
-                uploadInterval += 4 * 60 * 60 * 1000; // 4 hours
-                if (uploadInterval <= 4 * 24 * 60 * 60 * 1000) // 4 days
+                uploadInterval += Constants.DefaultUploadInterval; // 4 hours
+                if (uploadInterval <= Constants.MaxUploadInterval) // 4 days
                 {
                     SettingsManager.GetSettings().SetUploadInterval(uploadInterval);
                 }

@@ -27,9 +27,9 @@ namespace Elnerex.UsageLog.Sender.Tests
             {
                     setting += "\\";
             }
-            _logOutFileName = setting + @"TestData-0000-0000-0000-000000000000100.txt";
+            _logOutFileName = setting + Constants.TestOutputLogFileName + "100.txt";
 
-            using (FileStream inFile = new FileStream("TestData.xml", FileMode.Open))
+            using (FileStream inFile = new FileStream(Constants.TestLogFileName, FileMode.Open))
             {
                 FileStream outFile = new FileStream(_logOutFileName, FileMode.Create);
                 Byte[] b = new Byte[inFile.Length];
