@@ -21,11 +21,11 @@ namespace Elnerex
         {
             get
             {
-                object[] aStore = typeof(AddInUtilities).Assembly.
+                object[] attributes = typeof(AddInUtilities).Assembly.
                    GetCustomAttributes(typeof(AssemblyTitleAttribute), true);
 
                 AssemblyTitleAttribute assemblyTitle =
-                   (AssemblyTitleAttribute)aStore[0];
+                   (AssemblyTitleAttribute)attributes[0];
 
                 return assemblyTitle.Title;
             }
@@ -60,16 +60,16 @@ namespace Elnerex
             
             // build the key string
             string keyString = Constants.PlayerExportSubKey.Replace("AddIns\\Elnerex.MmPlayerExport.1", string.Empty) + "Settings\\";
-            RegistryKey loadSaveDialogRegkey = Registry.CurrentUser.OpenSubKey(keyString);
-            if (loadSaveDialogRegkey == null)
+            RegistryKey settingsKey = Registry.CurrentUser.OpenSubKey(keyString);
+            if (settingsKey == null)
             {
                 // Validate this key for local machine.
                 return ValidateonLocalMachine(keyString);
             }
             
             // Read the value for the key
-            valueForKeyName = loadSaveDialogRegkey.GetValue("InternetConnectionEnabled");
-            loadSaveDialogRegkey.Close();
+            valueForKeyName = settingsKey.GetValue("InternetConnectionEnabled");
+            settingsKey.Close();
             if (valueForKeyName == null)
             {
                 // Validate this key for local machine.
@@ -94,16 +94,16 @@ namespace Elnerex
         /// <returns>Whether the internet connection is enabled.</returns>
         private static bool ValidateonLocalMachine(string regkey)
         {
-            var loadSaveDialogValueLocalmachine = Registry.LocalMachine.OpenSubKey(regkey);
-            if (loadSaveDialogValueLocalmachine == null)
+            var settingsKey = Registry.LocalMachine.OpenSubKey(regkey);
+            if (settingsKey == null)
             {
                 // Value true
                 return true;
             }
 
             // Read the value for the key
-            var valueLocalMachine = loadSaveDialogValueLocalmachine.GetValue("InternetConnectionEnabled");
-            loadSaveDialogValueLocalmachine.Close();
+            var valueLocalMachine = settingsKey.GetValue("InternetConnectionEnabled");
+            settingsKey.Close();
             if (valueLocalMachine == null)
             {
                 // Value true

@@ -34,7 +34,7 @@ namespace Elnerex.MmPlayerExport
         private string _fileName;
         private Exception _exception;
         Document _document;
-        string _filename;
+        string _filePath;
         bool _isSucceeded = false;
         bool _openOnComplete = true;
         bool _success = false;
@@ -114,17 +114,17 @@ namespace Elnerex.MmPlayerExport
                         algorithmKey = "Alg1";
                     }
 
-                    switch (this._filename.Substring(_filename.Length + 1 - 4, 3))
+                    switch (this._filePath.Substring(_filePath.Length + 1 - 4, 3))
                     {
                         case Constants.FileExtensionSwf:
                             {
-                                CallWebService(pResolvedDocumentXml, this._filename, 
+                                CallWebService(pResolvedDocumentXml, this._filePath, 
                                     Utils.BuildUri(splitBaseAlg[0], Format.Xmmap, Format.Swf), algorithmKey);
                                 break;
                             }
                         case Constants.FileExtensionPdf:
                             {
-                                CallWebService(pResolvedDocumentXml, this._filename,
+                                CallWebService(pResolvedDocumentXml, this._filePath,
                                     Utils.BuildUri(splitBaseAlg[0], Format.Xmmap, Format.Pdf), algorithmKey);
                                 break;
                             }
@@ -132,14 +132,14 @@ namespace Elnerex.MmPlayerExport
                             {
                                 MessageBox.Show(MmPlayerExport.InvalidExtension, 
                                     MmPlayerExport.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                                CallWebService(pResolvedDocumentXml, this._filename,
+                                CallWebService(pResolvedDocumentXml, this._filePath,
                                     Utils.BuildUri(splitBaseAlg[0], Format.Xmmap, Format.Swf), algorithmKey);
                                 break;
                             }
                     }
                     if (_openOnComplete)
                     {
-                        System.Diagnostics.Process.Start(this._filename);
+                        System.Diagnostics.Process.Start(this._filePath);
                     }
                     _isSucceeded = true;
                     _success = true;
@@ -183,7 +183,7 @@ namespace Elnerex.MmPlayerExport
             _document = document;
             _exception = null;
             _openOnComplete= openOnComplete;
-            _filename = filename;
+            _filePath = filename;
             _fileName = Path.GetFileName(filename);
             _progressDialog = new ShowProgressDialog(_fileName);
             _progressDialog.Width = (int)(_fileName.Length * _fileNameLengthIndex);
@@ -212,7 +212,7 @@ namespace Elnerex.MmPlayerExport
                 if (_exception.GetType() == typeof(System.ComponentModel.Win32Exception))
                 {
                     // Show the file in the explorer if we can't open it.
-                    System.Diagnostics.Process.Start("explorer.exe", "\"" + this._filename + "\"");
+                    System.Diagnostics.Process.Start("explorer.exe", "\"" + this._filePath + "\"");
                     throw _exception;
                 }
 
@@ -338,20 +338,20 @@ namespace Elnerex.MmPlayerExport
 
                 foreach (XmlNode n in nodeList)
                 {
-                    bool flag = false;
+                    bool isAcceptedUri = false;
                     foreach (string uri in _acceptedUri)
                     {
                         if (n.Attributes["Url"].Value.IndexOf(uri) >= 0)
                         {
-                            flag = true;
+                            isAcceptedUri = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isAcceptedUri)
                     {
-                        string curativePath = _application.Path[MmDirectory.mmDirectoryBase];
+                        string basePath = _application.Path[MmDirectory.mmDirectoryBase];
                         n.Attributes["Absolute"].Value = "true";
-                        n.Attributes["Url"].Value = curativePath + n.Attributes["Url"].Value;
+                        n.Attributes["Url"].Value = basePath + n.Attributes["Url"].Value;
                     }
                 }
             }
