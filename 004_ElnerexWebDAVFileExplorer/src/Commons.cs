@@ -16,7 +16,7 @@ namespace Elnerex.WebDAVFileExplorer
 
         internal static string FEBT_URI = "http://elnerex.com/2007/WebDAV/FileExplorer";
         internal static string FEBTFoldervariation_URI = "elnerex.com/2007/WebDAV/FileExplorer/FolderVariation";
-        internal static string FEBTFilervariation_URI = "elnerex.com/2007/WebDAV/FileExplorer/FileVariation";
+        internal static string FEBTFilevariation_URI = "elnerex.com/2007/WebDAV/FileExplorer/FileVariation";
 
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Elnerex.WebDAVFileExplorer
         /// Delete subtopics for an input Topic type
         /// </summary>
         /// <param name="pTopic"></param>
-        internal static void DeletSubTopics(Topic pTopic)
+        internal static void DeleteSubTopics(Topic pTopic)
         {
             foreach (Topic lChildSubTopic in pTopic.AllSubTopics)
             {
@@ -71,7 +71,7 @@ namespace Elnerex.WebDAVFileExplorer
         /// </summary>
         /// <param name="pPath"></param>
         /// <returns></returns>
-        internal static bool FileExists(string pPath)
+        internal static bool DirectoryExists(string pPath)
         {
             System.IO.DirectoryInfo lDir;
             lDir = new System.IO.DirectoryInfo(pPath);

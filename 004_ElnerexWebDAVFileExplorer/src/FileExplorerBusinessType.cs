@@ -34,21 +34,21 @@ namespace Elnerex.WebDAVFileExplorer
             
             CustomPropertiesDefinition cpd= m_WebDAVFolderBusinessType.DataContainerDefinition.CustomPropertiesDefinition;
 
-            CustomPropertyDefinition lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("foldername", Commons.GetResourceString("cpFileFolderName"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly=true;
+            CustomPropertyDefinition definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("foldername", Commons.GetResourceString("cpFileFolderName"));
+            definition.Basic = true;
+            definition.ReadOnly=true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datecreated", Commons.GetResourceString("cpDateCreated"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datecreated", Commons.GetResourceString("cpDateCreated"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datemodified", Commons.GetResourceString("cpDateModified"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datemodified", Commons.GetResourceString("cpDateModified"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("url", Commons.GetResourceString("cpURL"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("url", Commons.GetResourceString("cpURL"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
         }
 
         void ModifyFolderBTypeProperties()
@@ -72,32 +72,32 @@ namespace Elnerex.WebDAVFileExplorer
             
             CustomPropertiesDefinition cpd = m_WebDAVFileBusinessType.DataContainerDefinition.CustomPropertiesDefinition;
 
-            CustomPropertyDefinition lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("filename", Commons.GetResourceString("cpFileFolderName"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            CustomPropertyDefinition definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("filename", Commons.GetResourceString("cpFileFolderName"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datecreated", Commons.GetResourceString("cpDateCreated"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datecreated", Commons.GetResourceString("cpDateCreated"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datemodified", Commons.GetResourceString("cpDateModified"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("datemodified", Commons.GetResourceString("cpDateModified"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("url", Commons.GetResourceString("cpURL"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("url", Commons.GetResourceString("cpURL"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
 
-            lcnd = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("size", Commons.GetResourceString("cpSize"));
-            lcnd.Basic = true;
-            lcnd.ReadOnly = true;
+            definition = cpd.CustomPropertyDefinitionCollection.AddCustomPropertyDefinition("size", Commons.GetResourceString("cpSize"));
+            definition.Basic = true;
+            definition.ReadOnly = true;
         }
 
         void ModifyFileBTypeProperties()
         {
             m_WebDAVFileBusinessType.IconPath = Path.Combine(m_installationfolder, "sys", "file_local.png");
             m_WebDAVFileBusinessType.DisableUiMask = 1 | 2 | 256;
-            m_WebDAVFileBusinessType.Variations.AddVariation(Commons.FEBTFilervariation_URI, Path.Combine(m_installationfolder, "sys", "file_remote.png"));
+            m_WebDAVFileBusinessType.Variations.AddVariation(Commons.FEBTFilevariation_URI, Path.Combine(m_installationfolder, "sys", "file_remote.png"));
         }
         #endregion
     }

@@ -223,7 +223,7 @@ namespace Elnerex.WebDAVFileExplorer
             {
                 if (ex.Message.IndexOf("404") != -1)
                 {
-                    MessageBox.Show(String.Format(Commons.GetResourceString("error405Hyperlink"), ((Topic) pSource).Hyperlink.Address), Commons.GetResourceString("errorNoHyperlinkCaption"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    MessageBox.Show(String.Format(Commons.GetResourceString("error405Hyperlink"), addedTopic.Hyperlink.Address), Commons.GetResourceString("errorNoHyperlinkCaption"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     if (addedTopic.IsValid)
                     {
                         addedTopic.Delete();
@@ -232,7 +232,7 @@ namespace Elnerex.WebDAVFileExplorer
                 }
                 else
                 {
-                    MessageBox.Show(String.Format(Commons.GetResourceString("error405Hyperlink"), ((Topic) pSource).Hyperlink.Address), Commons.GetResourceString("errorNoHyperlinkCaption"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    MessageBox.Show(String.Format(Commons.GetResourceString("error405Hyperlink"), addedTopic.Hyperlink.Address), Commons.GetResourceString("errorNoHyperlinkCaption"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     if (addedTopic.IsValid)
                     {
                         addedTopic.Delete();

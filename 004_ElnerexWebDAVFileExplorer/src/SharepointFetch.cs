@@ -74,7 +74,7 @@ namespace Elnerex.WebDAVFileExplorer
                         {
                             if (secondaryCredentialCache.GetCredential(new Uri(pHyperlinkaddress), "Digest") != null)
                             {
-                                NetworkCredential networkCredentials = (NetworkCredential)secondaryCredentialCache.GetCredential(new Uri(pHyperlinkaddress), "Digest");
+                                NetworkCredential networkCredentials = secondaryCredentialCache.GetCredential(new Uri(pHyperlinkaddress), "Digest");
                                 WebdavSession session = new WebdavSession(networkCredentials);
                                 resource = new Resource(session);
                                 names = GetPropertyDefinition();
@@ -87,7 +87,7 @@ namespace Elnerex.WebDAVFileExplorer
                             if (PromptforSecondaryLogin(pHyperlinkaddress) == false)
                                 throw;
 
-                            NetworkCredential networkCredentials = (NetworkCredential)secondaryCredentialCache.GetCredential(new Uri(Commons.GetFolderlinkfromHyperlink(pHyperlinkaddress)), "Digest");
+                            NetworkCredential networkCredentials = secondaryCredentialCache.GetCredential(new Uri(Commons.GetFolderlinkfromHyperlink(pHyperlinkaddress)), "Digest");
                             WebdavSession session = new WebdavSession(networkCredentials);
                             resource = new Resource(session);
                             names = GetPropertyDefinition();
@@ -164,7 +164,7 @@ namespace Elnerex.WebDAVFileExplorer
             cred = new ShellLogin.CREDUI_INFO();
             cred.pszCaptionText = pHyperlinkaddress;
             cred.pszMessageText = "Login";
-            ShellLogin.CREDUI_FLAGS Flags = ShellLogin.CREDUI_FLAGS.DO_NOT_PERSIST | ShellLogin.CREDUI_FLAGS.EXPECT_CONFIRMATION | ShellLogin.CREDUI_FLAGS.GENERIC_CREDENTIALS; ;
+            ShellLogin.CREDUI_FLAGS Flags = ShellLogin.CREDUI_FLAGS.DO_NOT_PERSIST | ShellLogin.CREDUI_FLAGS.EXPECT_CONFIRMATION | ShellLogin.CREDUI_FLAGS.GENERIC_CREDENTIALS;
             bool bSave = false;
             string username ="";
             string password="";
@@ -219,15 +219,15 @@ namespace Elnerex.WebDAVFileExplorer
             insertedTopic.BusinessTopic.BusinessTypeUri = m_BTFileUri;
 
             //Set Custom Properties
-            MindManager.Interop.CustomProperties ccusomproperties = insertedTopic.DataContainer.CustomProperties;
-            UpdateBusinessTopicProperties("filename", name, ccusomproperties);
-            UpdateBusinessTopicProperties("datemodified", Commons.GetTimeString(lastModified), ccusomproperties);
-            UpdateBusinessTopicProperties("datecreated", Commons.GetTimeString(creationdate), ccusomproperties);
-            UpdateBusinessTopicProperties("size", Commons.GetFileSizeinKB(size), ccusomproperties);
-            UpdateBusinessTopicProperties("url", filefolderUrl + "/" + name, ccusomproperties);
+            MindManager.Interop.CustomProperties customproperties = insertedTopic.DataContainer.CustomProperties;
+            UpdateBusinessTopicProperties("filename", name, customproperties);
+            UpdateBusinessTopicProperties("datemodified", Commons.GetTimeString(lastModified), customproperties);
+            UpdateBusinessTopicProperties("datecreated", Commons.GetTimeString(creationdate), customproperties);
+            UpdateBusinessTopicProperties("size", Commons.GetFileSizeinKB(size), customproperties);
+            UpdateBusinessTopicProperties("url", filefolderUrl + "/" + name, customproperties);
 
             insertedTopic.CreateHyperlink(filefolderUrl + "/" + name).Absolute =true;
-            insertedTopic.BusinessTopic.BusinessTypeVariationUri = Commons.FEBTFilervariation_URI; 
+            insertedTopic.BusinessTopic.BusinessTypeVariationUri = Commons.FEBTFilevariation_URI; 
             insertedTopic.DataContainer.Width = 59.02f;
             insertedTopic.DataContainer.Height = 20.41f;
         }
@@ -267,9 +267,9 @@ namespace Elnerex.WebDAVFileExplorer
            }
         }    
 
-        private void UpdateBusinessTopicProperties(string propertyName, object propertyValue, MindManager.Interop.CustomProperties pcusomproperties)
+        private void UpdateBusinessTopicProperties(string propertyName, object propertyValue, MindManager.Interop.CustomProperties pCustomproperties)
         {
-            pcusomproperties.SetCustomPropertyValue(propertyName, propertyValue);
+            pCustomproperties.SetCustomPropertyValue(propertyName, propertyValue);
         }
 
         #region init session
@@ -313,11 +313,11 @@ namespace Elnerex.WebDAVFileExplorer
                 string creationdate = Getfileproperty("creationdate", properties);
 
                 MindManager.Interop.DataContainer dcontainer = pTopic.DataContainer;
-                MindManager.Interop.CustomProperties ccusomproperties = dcontainer.CustomProperties;
-                ccusomproperties.SetCustomPropertyValue("datemodified", Commons.GetTimeString(lastmodified));
-                ccusomproperties.SetCustomPropertyValue("datecreated", Commons.GetTimeString(creationdate));
-                ccusomproperties.SetCustomPropertyValue("foldername", displayname);
-                ccusomproperties.SetCustomPropertyValue("url", pUrl);
+                MindManager.Interop.CustomProperties customproperties = dcontainer.CustomProperties;
+                customproperties.SetCustomPropertyValue("datemodified", Commons.GetTimeString(lastmodified));
+                customproperties.SetCustomPropertyValue("datecreated", Commons.GetTimeString(creationdate));
+                customproperties.SetCustomPropertyValue("foldername", displayname);
+                customproperties.SetCustomPropertyValue("url", pUrl);
 
                 pTopic.BusinessTopic.BusinessTypeVariationUri = Commons.FEBTFoldervariation_URI;
                 dcontainer.Width = 59.02f;
@@ -359,7 +359,7 @@ namespace Elnerex.WebDAVFileExplorer
                     return;
                 
                 subtopics = pSelectedTopic.GetAllSubTopics();
-                bool isTopicNotProcessed = false, status = false;
+                bool isTopicFound = false, status = false;
 
                 PropertyName[] names = null;
                 ResourceInfo[] list = null;
@@ -378,7 +378,7 @@ namespace Elnerex.WebDAVFileExplorer
                         {
                             if (secondaryCredentialCache.GetCredential(new Uri(pHyperlink), "Digest") != null)
                             {
-                                NetworkCredential networkCredentials = (NetworkCredential)secondaryCredentialCache.GetCredential(new Uri(pHyperlink), "Digest");
+                                NetworkCredential networkCredentials = secondaryCredentialCache.GetCredential(new Uri(pHyperlink), "Digest");
                                 WebdavSession session = new WebdavSession(networkCredentials);
                                 resource = new Resource(session);
                                 names = GetPropertyDefinition();
@@ -390,7 +390,7 @@ namespace Elnerex.WebDAVFileExplorer
                             if (PromptforSecondaryLogin(pHyperlink) == false)
                                 throw;
 
-                            NetworkCredential networkCredentials = (NetworkCredential)secondaryCredentialCache.GetCredential(new Uri(pHyperlink), "Digest");
+                            NetworkCredential networkCredentials = secondaryCredentialCache.GetCredential(new Uri(pHyperlink), "Digest");
                             WebdavSession session = new WebdavSession(networkCredentials);
                             resource = new Resource(session);
                             names = GetPropertyDefinition();
@@ -425,15 +425,15 @@ namespace Elnerex.WebDAVFileExplorer
 
                             if (subtopic.Text == name)
                             {
-                                isTopicNotProcessed = true;
+                                isTopicFound = true;
                                 if (isCollection )
                                 {
                                     FolderSmartRefresh(RemoveTrailingCharacters(pHyperlink) + "/" + name, subtopic, pdepth+1);
                                 }
                                 else
                                 {
-                                    string fname, resourceType1, creationdate, size, lastModified;
-                                    GetProperties(list[i], out fname, out resourceType1, out creationdate, out size, out lastModified);
+                                    string fname, fileResourceType, creationdate, size, lastModified;
+                                    GetProperties(list[i], out fname, out fileResourceType, out creationdate, out size, out lastModified);
                                     UpdateFileProperties(Commons.GetFolderlinkfromHyperlink(list[i].Address), fname, creationdate, size, lastModified, subtopic); 
                                 }
 
@@ -441,12 +441,12 @@ namespace Elnerex.WebDAVFileExplorer
 
                             }
                         }
-                        if (!isTopicNotProcessed)
+                        if (!isTopicFound)
                         {
                             SRCreateNonExistingTopic(pHyperlink,pSelectedTopic,list, i, name, isCollection, pdepth);
                         }
                         
-                        isTopicNotProcessed = false;
+                        isTopicFound = false;
 
                     }
                 }
@@ -507,7 +507,7 @@ namespace Elnerex.WebDAVFileExplorer
 
         private void RemoveNonNodalTopics(MindManager.Interop.Topics subtopics, ResourceInfo[] list, string pparentHyperlink)
         {
-            bool isTopicNotProcessed = false;
+            bool isTopicFound = false;
             foreach (MindManager.Interop.Topic subtopic in subtopics)
             {
                 if (Commons.IsFileExplorerBusinessTopic(subtopic) == false) //Check if it is a topic that is not generated by SharePoint
@@ -519,18 +519,18 @@ namespace Elnerex.WebDAVFileExplorer
                 {
                     if (subtopic.Text == list[i].Properties[DavProperty.DisplayName].Value && list[i].Address != pparentHyperlink)
                     {
-                        isTopicNotProcessed = true;
+                        isTopicFound = true;
                         break;
                     }
                 }
                 
-                if (!isTopicNotProcessed)
+                if (!isTopicFound)
                 {
                     subtopic.Delete();
                 }
                 else
                 {
-                    isTopicNotProcessed = false;
+                    isTopicFound = false;
                 }
             }
         }
@@ -561,7 +561,7 @@ namespace Elnerex.WebDAVFileExplorer
                     {
                         if (secondaryCredentialCache.GetCredential(new Uri(folderlocation), "Digest") != null)
                         {
-                            NetworkCredential networkCredentials = (NetworkCredential)secondaryCredentialCache.GetCredential(new Uri(folderlocation), "Digest");
+                            NetworkCredential networkCredentials = secondaryCredentialCache.GetCredential(new Uri(folderlocation), "Digest");
                             WebdavSession session = new WebdavSession(networkCredentials);
                             resource = new Resource(session);
                             names = GetPropertyDefinition();
@@ -573,7 +573,7 @@ namespace Elnerex.WebDAVFileExplorer
                         if (PromptforSecondaryLogin(folderlocation) == false)
                             throw;
 
-                        NetworkCredential networkCredentials = (NetworkCredential)secondaryCredentialCache.GetCredential(new Uri(folderlocation), "Digest");
+                        NetworkCredential networkCredentials = secondaryCredentialCache.GetCredential(new Uri(folderlocation), "Digest");
                         WebdavSession session = new WebdavSession(networkCredentials);
                         resource = new Resource(session);
                         names = GetPropertyDefinition();
