@@ -27,23 +27,23 @@ class Program
         Connect addIn = new Connect();
         app.Connect(addIn);
         Mm.Document document = app.OpenDocument(map);
-        Console.WriteLine("W2 drop a Folder map part on the central topic");
+        Console.WriteLine("Drop a Folder map part on the central topic");
         Mm.Topic folder = document.CentralTopic.PerformDrop("<ap:Topic xmlns:ap=\"" + Ap + "\"><ap:BusinessTopic Uri=\"" + Fe + "/Folder\"/><cor:Custom xmlns:cor="
             + "\"http://schemas.elnerex.com/MindManager/Core/2003\" xmlns:cst1=\"" + Fe + "\" cst1:FEMapPart=\"Y\" cst1:Type=\"FileFolder\"/></ap:Topic>");
         Print(document.CentralTopic, "");
         if (folder.IsValid)
         {
-            Console.WriteLine("W4 notes.txt grown, data.bin removed, todo.txt added; refresh the folder topic");
+            Console.WriteLine("notes.txt grown, data.bin removed, todo.txt added; refresh the folder topic");
             File.Delete(Path.Combine(sample, "data.bin"));
             Write(sample, "notes.txt", 5000, "todo.txt", 4);
             folder.PerformRefresh();
             Print(folder, "");
-            Console.WriteLine("W5 notes.txt grown; refresh its topic");
+            Console.WriteLine("notes.txt grown; refresh its topic");
             Write(sample, "notes.txt", 3 << 20);
             Mm.Topic notes = folder.AllSubTopics.First(topic => topic.Text == "notes.txt");
             notes.PerformRefresh();
             Print(notes, "");
-            Console.WriteLine("W6 later.txt added; the map saved and reopened");
+            Console.WriteLine("later.txt added; the map saved and reopened");
             Write(sample, "later.txt", 5);
             File.WriteAllText(map, document.Xml);
             document.Close();

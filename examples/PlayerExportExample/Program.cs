@@ -33,21 +33,21 @@ class Program
         PlayerExportAddIn addIn = new PlayerExportAddIn();
         app.Connect(addIn);
         Mm.Command export = app.GetRibbonGroup("http://www.elnerex.com/MindManager/Ribbon/2007/GeneralExportGroup").Controls[0].Command;
-        Console.WriteLine("P5 " + export.Caption + " enabled with a browsable map: " + export.Enabled);
+        Console.WriteLine(export.Caption + " enabled with a browsable map: " + export.Enabled);
 
-        Console.WriteLine("P2 click " + export.Caption);
+        Console.WriteLine("Click " + export.Caption);
         export.PerformClick();
         Show(Path.ChangeExtension(map, "pdf"));
 
         foreach (Mm.ExportFilter filter in app.ExportFilters)
         {
-            Console.WriteLine("P3 export through " + filter.Description);
+            Console.WriteLine("Export through " + filter.Description);
             filter.PerformExport(document, Path.Combine(folder, "Filter." + filter.Extension));
             Show(Path.Combine(folder, "Filter." + filter.Extension));
         }
 
         Mm.Command send = app.Commands.First(command => command.RegisteredName == "PlayerExportAppMenuCommand");
-        Console.WriteLine("P4 click " + send.Caption);
+        Console.WriteLine("Click " + send.Caption);
         send.PerformClick();
         foreach (string mail in Directory.GetFiles(Environment.GetEnvironmentVariable("MAPI_OUTBOX"), "*.eml"))
         {
@@ -56,7 +56,7 @@ class Program
         }
 
         document.Close();
-        Console.WriteLine("P5 " + export.Caption + " enabled with no map: " + export.Enabled);
+        Console.WriteLine(export.Caption + " enabled with no map: " + export.Enabled);
         app.Disconnect(addIn);
     }
 

@@ -15,12 +15,12 @@ namespace Program.Tests.Log
         public void LoggerWritesThroughLog4netToTheAppDataLogFile()
         {
             Log4netLogger.configurationFileInfo = new FileInfo(Path.Combine(TestContext.CurrentContext.TestDirectory, "log4net.config"));
-            Logger.Info("job V1 info");
-            Logger.Error("job V1 error", new InvalidOperationException("broken"));
+            Logger.Info("an info line");
+            Logger.Error("an error line", new InvalidOperationException("broken"));
 
             string log = ReadShared(Path.Combine(Application.LocalUserAppDataPath, "logfile.txt"));
-            StringAssert.Contains("INFO  - job V1 info", log);
-            StringAssert.Contains("ERROR - job V1 error", log);
+            StringAssert.Contains("INFO  - an info line", log);
+            StringAssert.Contains("ERROR - an error line", log);
             StringAssert.Contains("System.InvalidOperationException: broken", log);
         }
 
